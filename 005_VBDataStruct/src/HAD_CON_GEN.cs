@@ -123,7 +123,7 @@ public sealed class HAD_CON_GEN
     /// <summary>
     /// Unlike the overload above, this returns the 0-based index, "-1" when not found.
     /// </summary>
-    public static string InStr(string cadena, string to_found) => Conversions.ToString(cadena.IndexOf(to_found));
+    public static string InStr(string cadena, string to_found) => Conversions.ToString(cadena.IndexOf(to_found, StringComparison.Ordinal));
 
     public static string Left(string cadena, int len) => cadena.Substring(0, len);
 
