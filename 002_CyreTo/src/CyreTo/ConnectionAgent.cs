@@ -525,7 +525,7 @@ namespace CyreTo
         /// </summary>
         private async void funciohHiloEscucha()
         {
-            StateObject state = new StateObject();
+            UDPDeviceDetection.StateObject state = new UDPDeviceDetection.StateObject();
             string sdatos = string.Empty;
             bytesBuffer = new List<byte>();
 
@@ -546,8 +546,8 @@ namespace CyreTo
                 listenList.Add(cliente_socket);
 
                 // Waits up to 1000 microseconds (1 ms) for data. Afterwards listenList keeps only
-                // readable sockets.
-                Socket.Select(listenList, null, null, 1000);
+                // readable sockets. Close may dispose the socket meanwhile: that ends the loop.
+                try { Socket.Select(listenList, null, null, 1000); } catch (ObjectDisposedException) { break; }
 
                 // Parsing happens under locker, so Close cannot null the socket mid-read.
                 lock (locker)
@@ -741,7 +741,7 @@ namespace CyreTo
         /// 
         private async void funciohHiloEscucha_NO_SEEK()
         {
-            StateObject state = new StateObject();
+            UDPDeviceDetection.StateObject state = new UDPDeviceDetection.StateObject();
             string sdatos = string.Empty;
             bytesBuffer = new List<byte>();
 

@@ -105,7 +105,7 @@ namespace CyreTo
             {
                 // Sends an ICMP ping with a 1000 ms timeout. Exceptions and failures both return
                 // false.
-                if (ping.Send("google.com", 1000).Status == IPStatus.Success)
+                if (ping.Send(Environment.GetEnvironmentVariable("LANDABEX_PING_HOST") ?? "google.com", 1000).Status == IPStatus.Success)
                 {
                     return true;
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
-using Seltetec.Componentes.CYMEVIA700Core.Device.Targets;
-using Seltetec.Componentes.CYMEVIA700Core;
+using static Seltetec.Componentes.CYMEVIA700Core;
 
 using Seltetec;
 using Seltetec.Libreria;

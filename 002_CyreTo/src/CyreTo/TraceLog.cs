@@ -35,6 +35,7 @@ namespace CyreTo
             EXCEPTION = 2, 
             CUSTOM = 3, 
             MINIMAL=4,
+            DEBUG = 5,
         }
  
 
@@ -111,6 +112,7 @@ namespace CyreTo
                 case Flag.CUSTOM: stype = "CUSTOM"; break;
                 case Flag.ERROR: stype = "ERROR"; break;
                 case Flag.EXCEPTION: stype = "EXCEPTION"; break;
+                case Flag.DEBUG: stype = "DEBUG"; break;
                 default: stype = "INFO"; break;
             }
 

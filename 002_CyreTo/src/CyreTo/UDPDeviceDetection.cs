@@ -229,7 +229,7 @@ namespace CyreTo
                 udp_sender = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 udp_sender.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                 
-                 addr = new IPEndPoint(IPAddress.Broadcast, PUERTO_UDP_MENTOR);
+                 addr = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("LANDABEX_DISCOVERY_ADDRESS") ?? "255.255.255.255"), PUERTO_UDP_MENTOR);
            
                 buffer = Encoding.UTF8.GetBytes(String.Format(CSTRINGENVIO, PUERTO_UDP_LOCAL));
              
@@ -291,7 +291,7 @@ namespace CyreTo
                 lista_udpSocket = GetSocketList();
 
 
-                addr = new IPEndPoint(IPAddress.Broadcast, PUERTO_UDP_MENTOR);
+                addr = new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("LANDABEX_DISCOVERY_ADDRESS") ?? "255.255.255.255"), PUERTO_UDP_MENTOR);
 
 
                 buffer = Encoding.UTF8.GetBytes(String.Format(CSTRINGENVIO, PUERTO_UDP_LOCAL));

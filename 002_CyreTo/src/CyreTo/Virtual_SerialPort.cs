@@ -146,7 +146,8 @@ namespace CyreTo
 
         public Boolean Open()
         {
-
+            // Close drops the socket: a new one is made so that a later session connects again.
+            if (sock == null) Initialize(Remote_ip, Remote_PORT);
             return Connect();
 
         }

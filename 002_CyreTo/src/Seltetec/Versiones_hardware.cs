@@ -147,7 +147,10 @@ namespace Seltetec
         {
             NONE = 0,
             LANDABEX = 7,
-            CYMEVIA600 = 6
+            CYMEVIA600 = 6,
+            CYMEVIA_default = NONE,
+            CYMEVIA_700 = LANDABEX,
+            CYMEVIA_600 = CYMEVIA600
         }
     }
 

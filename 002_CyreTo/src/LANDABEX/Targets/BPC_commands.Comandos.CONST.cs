@@ -1,11 +1,8 @@
 using VBDataStruct;
-using VBDataStruct.Const;
-using LANDABEX.Targets.CONST;
+using static LANDABEX.Targets.CONST;
 using LANDABEX.classes.Settings;
 
 using static LANDABEX.Targets.BPC_commands;
-using static VBDataStruct.HAD_CON_GEN.CD700_CONFIG;
-using static LANDABEX.classes.HAD.Messages;
 
 
 namespace LANDABEX.Targets

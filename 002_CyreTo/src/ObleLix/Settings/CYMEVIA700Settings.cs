@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using Seltetec;
-using Seltetec.Componentes.CYMEVIA700Core;
+using static Seltetec.Componentes.CYMEVIA700Core;
 using CoreNETStandard.clases;
 using LANDABEX.classes.Settings;
 using CyreTo;

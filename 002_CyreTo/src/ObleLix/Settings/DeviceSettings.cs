@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml.Serialization;
 
 using LANDABEX.classes.Settings;
-using Seltetec.Componentes.CYMEVIA700Core;
+using static Seltetec.Componentes.CYMEVIA700Core;
 
 namespace ObleLix.Settings
 {

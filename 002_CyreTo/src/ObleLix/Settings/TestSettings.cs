@@ -1,11 +1,11 @@
 using System;
 using Seltetec.clases;
-using Seltetec.Componentes.CYMEVIA700Core;
+using static Seltetec.Componentes.CYMEVIA700Core;
 using Seltetec.Libreria;
 using Seltetec.Targets;
 using LANDABEX.Targets;
 using CyreTo;
-using VBDataStruct.HAD_CON_GEN;
+using static VBDataStruct.HAD_CON_GEN;
 
 namespace ObleLix.Settings
 {

@@ -3,10 +3,9 @@ using System.Xml.Serialization;
 
 using Seltetec.clases.Utils;
 
-using static LANDABEX.classes.HAD.Messages;
 using static VBDataStruct.HAD_CON_GEN;
-using LANDABEX.Targets.CONST;
-using Seltetec.Componentes.CYMEVIA700Core;
+using static LANDABEX.Targets.CONST;
+using static Seltetec.Componentes.CYMEVIA700Core;
 
 
 namespace LANDABEX.classes.Settings

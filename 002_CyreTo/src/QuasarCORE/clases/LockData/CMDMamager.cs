@@ -6,7 +6,7 @@ using CoreNETStandard.clases.LockData;
 
 using Seltetec.clases;
 using CyreTo;
-using Seltetec.Componentes.CYMEVIA700Core;
+using static Seltetec.Componentes.CYMEVIA700Core;
 
 namespace QuasarCORE.clases.LockData
 {
