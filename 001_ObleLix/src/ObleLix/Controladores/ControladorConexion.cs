@@ -4,7 +4,7 @@ using Android.Net.Wifi;
 using ObleLix.clases;
 using ObleLix.clases.Utils;
 using ObleLix.Controles;
-using ObleLix.Controles.ListaSSID;
+using static ObleLix.Controles.ListaSSID;
 using ObleLix.Forms;
 using Seltetec;
 using Seltetec.Componentes;

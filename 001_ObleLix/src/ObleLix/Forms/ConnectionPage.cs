@@ -8,7 +8,7 @@ using ObleLix.Forms.Dialogs;
 using Seltetec;
 using Seltetec.Componentes;
 using CyreTo;
-using CyreTo.UDPDeviceDetection;
+using static CyreTo.UDPDeviceDetection;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

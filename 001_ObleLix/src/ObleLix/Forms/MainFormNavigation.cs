@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ObleLix.clases;
-using MVC;
+using static ObleLix.MVC;
 using Xamarin.Forms;
 
 namespace ObleLix.Forms

@@ -3,17 +3,11 @@ using Android.Content;
 using Android.Net;
 using Android.Net.Wifi;
 using Android.OS;
-using ObleLix.Controles.ListaCINCODEVICES;
-using ObleLix.Controles.ListaSSID;
+using static ObleLix.Controles.ListaCINCODEVICES;
+using static ObleLix.Controles.ListaSSID;
 using Seltetec.clases;
-using Seltetec.comm;
-using Seltetec.ensayos;
 using filemanager.clases;
-using Newtonsoft.Json.Linq;
-using SELLEZOBase;
-using SELLEZOBase.clases;
 using CyreTo;
-using SELLEZOPacket;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,7 +24,7 @@ namespace ObleLix.clases
     /// listener; setListener must be called before any connect or search, since those use the
     /// listener without a check.
     /// </summary>
-    public class Connection
+    public partial class Connection
     {
         public const string PASSWORD = "<PASSWORD>";
         public const string PASSWORD_SELLEZO = "<PASSWORD_X00>";

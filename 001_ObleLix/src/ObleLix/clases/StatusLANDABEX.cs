@@ -1,5 +1,3 @@
-using Seltetec.ensayos.IO.stcEnsayo;
-using Seltetec.ensayos;
 
 using LANDABEX.classes.IOChannel;
 

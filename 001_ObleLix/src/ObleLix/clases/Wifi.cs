@@ -8,7 +8,6 @@ using Android.Util;
 using Android.Net.Wifi;
 using Android.Net;
 
-using SELLEZOPacket.Domain;
 
 using Seltetec.clases;
 using static Android.Content.Context;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LANDABEX.Droid;
 using Java.Util;
-using LANDABEX.BLE;
 
 namespace LANDABEX.classes.interfaces
 {

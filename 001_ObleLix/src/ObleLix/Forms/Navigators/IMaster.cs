@@ -3,8 +3,6 @@ using Xamarin.Essentials;
 using System.Reflection.Emit;
 using ObleLix.clases;
 using static Xamarin.Forms.Application;
-using GuiResolution.Components;
-using GuiResolution;
 
 using Application = Xamarin.Forms.Application;
 

@@ -1,0 +1,42 @@
+using CyreTo;
+using Xamarin.Forms;
+
+namespace ObleLix.Controladores
+{
+    /// <summary>
+    /// Receives the instrument's messages (CyreTo.WinMSG) and hands each to the controller that
+    /// shows it. Messages arrive on the communication threads, so screen work is posted to the
+    /// main thread. Init runs on every connect, so it detaches before it attaches.
+    /// </summary>
+    public class MessageHandler
+    {
+        public MessageHandler()
+        {
+        }
+
+        public void Init()
+        {
+            WinMSG.FireEventWM_Message -= WinMSG_FireEventWM_Message;
+            WinMSG.FireEventWM_Message += WinMSG_FireEventWM_Message;
+        }
+
+        public void Deinit()
+        {
+            WinMSG.FireEventWM_Message -= WinMSG_FireEventWM_Message;
+        }
+
+        private void WinMSG_FireEventWM_Message(uint _mensaje, IRQData _data, uint wparam, uint lparam)
+        {
+            switch (_mensaje)
+            {
+                case WM_MESSAGES.WM_PERCENT_PROGRESS:
+                    // lparam is the percentage of the device start shown by the connecting dialog.
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorConexion.setProgress((int)lparam));
+                    break;
+                case WM_MESSAGES.WM_FIRMWARE_VERSION_RECEIVED:
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorMain.CheckFirmwareProgammingAtBoot());
+                    break;
+            }
+        }
+    }
+}
