@@ -34,7 +34,14 @@ namespace ObleLix.Controladores
                     Device.BeginInvokeOnMainThread(() => MVC.controladorConexion.setProgress((int)lparam));
                     break;
                 case WM_MESSAGES.WM_FIRMWARE_VERSION_RECEIVED:
-                    Device.BeginInvokeOnMainThread(() => MVC.controladorMain.CheckFirmwareProgammingAtBoot());
+                    // The version answer carries the model: the menu header shows the instrument's
+                    // name and serial from here on, then the shipped firmware list is checked.
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        clases.StatusLANDABEX.UpdateDeviceName();
+                        MVC.controladorMain.getVista().UpdateName();
+                        MVC.controladorMain.CheckFirmwareProgammingAtBoot();
+                    });
                     break;
             }
         }
