@@ -62,11 +62,12 @@ namespace LANDABEX
         }
 
         /// <summary>
-        /// Loads the saved connections and shows the menu as it is with no instrument connected.
+        /// Loads the saved connections and the shipped firmware list, and shows the menu as it is with no instrument connected.
         /// </summary>
         public void Init()
         {
             MVC.controladorConexion.LoadConns();
+            MVC.controladortargetXML.Load();
             StatusLANDABEX.UpdateDeviceName();
             mainForm.UpdateName();
             mainForm.EnableButtons(false);

@@ -28,9 +28,9 @@ namespace ObleLix.Controladores
     {
         /// <summary>
         /// Fixed device address used for the hotspot route and when a network search gets no
-        /// answer.
+        /// answer. LANDABEX_DEVICE_IP sets it.
         /// </summary>
-        public const string IP_REMOTE_CYMEVIA = "203.0.113.1";
+        public static readonly string IP_REMOTE_CYMEVIA = Environment.GetEnvironmentVariable("LANDABEX_DEVICE_IP") ?? "203.0.113.1";
         private const string QUASAR_WIFI_PASSWORD = "<QUASAR_WIFI_PASSWORD>";
         private const string DEFAULT_WIFI_PASSWORD = "<DEFAULT_WIFI_PASSWORD>";
         internal Data datoItenTappedSSID;

@@ -35,13 +35,20 @@ namespace ObleLix.Controladores
                     break;
                 case WM_MESSAGES.WM_FIRMWARE_VERSION_RECEIVED:
                     // The version answer carries the model: the menu header shows the instrument's
-                    // name and serial from here on, then the shipped firmware list is checked.
+                    // name and serial from here on.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         clases.StatusLANDABEX.UpdateDeviceName();
                         MVC.controladorMain.getVista().UpdateName();
-                        MVC.controladorMain.CheckFirmwareProgammingAtBoot();
                     });
+                    break;
+                case WM_MESSAGES.WM_MICROCONTROLLER_INFO__RECEIVED:
+                    // Asked for right after the version, so both the version and the
+                    // microcontroller ID are known here: the shipped firmware list is checked.
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorMain.CheckFirmwareProgammingAtBoot());
+                    break;
+                case WM_MESSAGES.WM_BATTERY_INFO_RECEIVED:
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorBattery.SetBatteryValues());
                     break;
             }
         }

@@ -30,6 +30,8 @@ namespace ObleLix.Forms
             gridInternal = new Grid { Padding = 2 };
             gridInternal.RowDefinitions.Add(new RowDefinition { Height = new GridLength(UIConstant.GRIDINTENAL_FORM_BASE_0, GridUnitType.Star) });
             gridInternal.RowDefinitions.Add(new RowDefinition { Height = new GridLength(UIConstant.GRIDINTENAL_FORM_BASE_1, GridUnitType.Star) });
+            // One column, so a side menu laid over the whole of gridInternal has a span to take.
+            gridInternal.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             gridbase.Children.Add(gridInternal, 0, 0);
 
             CreateBaseControls();

@@ -354,7 +354,8 @@ namespace ObleLix.clases
 
     /// <summary>
     /// Single shared list of recent connections, keyed by name and stored in the device path. The
-    /// first access to Instancia adds a seed entry and saves it.
+    /// first access to Instancia loads the file and, when it holds none, adds a seed entry and
+    /// saves it.
     /// </summary>
     public class ConnectionItemXml
     {
@@ -381,12 +382,13 @@ namespace ObleLix.clases
                 if (instancia == null)
                 {
                     instancia = new ConnectionItemXml();
+                    instancia.Load();
                     ObleLix.Controles.ListaCINCODEVICES.Data data_Init = new ObleLix.Controles.ListaCINCODEVICES.Data();
-                    data_Init.rawIP = "10.0.0.50";
+                    data_Init.rawIP = System.Environment.GetEnvironmentVariable("LANDABEX_DEVICE_IP") ?? "10.0.0.50";
                     data_Init.SerialNumber = "123456";
                     data_Init.TypeConn = 1;
 
-                    bool ret = instancia.Add(data_Init);
+                    bool ret = instancia.tablaItems.Count == 0 && instancia.Add(data_Init);
                     if (ret)
                         instancia.Save();
                 }
@@ -513,7 +515,7 @@ namespace ObleLix.clases
         /// </summary>
         internal void Add(ObleLix.Controles.ListaSSID.Data datoItenTappedSSID)
         {
-            DataItem _item = new DataItem(datoItenTappedSSID.SSID, datoItenTappedSSID.SSID, "203.0.113.1", 0);
+            DataItem _item = new DataItem(datoItenTappedSSID.SSID, datoItenTappedSSID.SSID, System.Environment.GetEnvironmentVariable("LANDABEX_DEVICE_IP") ?? "203.0.113.1", 0);
             if (!this.tablaItems.ContainsKey(datoItenTappedSSID.SSID))
                 tablaItems.Add(datoItenTappedSSID.SSID, _item);
         }
