@@ -49,6 +49,9 @@ namespace LANDABEX
             UtilPath.crear_arbol_directorios(false);
             // The first read of CYMEVIADevice creates the one device object.
             CYMEVIA700Device device = CYMEVIA700Core.CYMEVIADevice;
+            // The user's settings saved by the settings pages (the first start writes the defaults).
+            device.settings.Init();
+            device.settings.Load();
 
             MVC.controladorMain = new ControladorPrincipal();
             MVC.controladorMain.setFormControl(mainForm);
@@ -57,6 +60,8 @@ namespace LANDABEX
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
             MVC.controladorBattery = new ControladorBattery();
+            MVC.controladorMainSettings = new ControladorMainSettings();
+            MVC.controladorSettings = new ControladorSettings();
 
             MVC.controladorMain.SetItemsEvents();
         }

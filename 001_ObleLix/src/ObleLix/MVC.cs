@@ -16,8 +16,9 @@ namespace ObleLix
         internal static ControladorTargetXML controladortargetXML;
         internal static ControladorOpenTest controladorOpentest;
         internal static ControladorBattery controladorBattery;
+        internal static ControladorMainSettings controladorMainSettings;
+        internal static ControladorSettings controladorSettings;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
-        internal static ControladorBase controladorMainSettings;
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;

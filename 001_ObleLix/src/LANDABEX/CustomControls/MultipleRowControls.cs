@@ -1,6 +1,6 @@
 using ObleLix.clases.Utils;
 using ObleLix.CustomControl;
-using ObleLix.MVC;
+using static ObleLix.MVC;
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
