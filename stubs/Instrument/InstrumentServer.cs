@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace Instrument
 {
-    public class InstrumentServer
+    public partial class InstrumentServer
     {
         public const int DISCOVERY_PORT = 6501;
         public const int COMMAND_PORT = 1661;
@@ -318,6 +318,7 @@ namespace Instrument
                         SetVariable(41, 1, new byte[] { 0 });
                     }
                     break;
+                case 9: OpenPipeSession(session); break;
                 case 4:
                 case 5:
                 case 7: // the IOControls the app waits on: acknowledge with a non-zero first byte
@@ -433,7 +434,7 @@ namespace Instrument
                         case 2: mainContacts = 1; break;
                         case 3: if (d.Length >= 3 && d[1] < 2) auxSetting[d[1]] = d[2]; break;
                         case 4:
-                        case 5: StartOrStopTest(session); break;
+                        case 5: PrepareTest(d); StartOrStopTest(session); break;
                     }
                     return null;
                 case 0x14: // stored-test functions: refused while locked
@@ -582,7 +583,7 @@ namespace Instrument
             SendIrq(session, Packet(0x2A, STATUS_STARTING));
             Run(() =>
             {
-                Thread.Sleep(100);
+                Thread.Sleep(options.StartingMs);
                 lock (state) { if (!session.TestRunning || session.TestGeneration != generation) return; }
                 SendIrq(session, Packet(0x2A, STATUS_IN_PROGRESS));
                 Thread.Sleep(300);
@@ -591,6 +592,7 @@ namespace Instrument
                     if (!session.TestRunning || session.TestGeneration != generation) return;
                     session.TestRunning = false;
                 }
+                OnTestDone();
                 SendIrq(session, Packet(0x2A, STATUS_DONE));
             });
         }

@@ -1,5 +1,5 @@
 // Stand-in for the breaker analyzer instrument: console entry point.
-// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet]
+// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]
 using System;
 using System.Globalization;
 using System.Threading;
@@ -20,8 +20,11 @@ namespace Instrument
                     case "--firmware": options.FirmwareVersion = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--locked": options.StartLocked = true; break;
                     case "--quiet": options.Log = null; break;
+                    case "--resistance": options.ContactResistance = Array.ConvertAll(args[++i].Split(','), r => float.Parse(r, CultureInfo.InvariantCulture) * 1e-6f); break;
+                    case "--current": options.TestCurrent = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
+                    case "--starting-ms": options.StartingMs = int.Parse(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet]");
+                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]");
                         return 2;
                 }
             }

@@ -57,6 +57,13 @@ namespace LANDABEX
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
             MVC.controladorBattery = new ControladorBattery();
+            MVC.controladorSelectTest = new LANDABEX.Controladores.Test.ControladorSelectTest();
+            MVC.controladorExecuteTest = new LANDABEX.Controladores.Test.ControladorExecuteTest();
+            MVC.controladorRecepcionTest = new LANDABEX.Controladores.Test.ControladorRecepcionTest();
+            MVC.controladorOpenCLoseTest = new LANDABEX.Controladores.Test.ControladorOpenCLoseTest();
+            MVC.controladorTCE = new LANDABEX.Controladores.Test.ControladorTCE();
+            MVC.controladorDB = new LANDABEX.dataBase.ControladorDB();
+            MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
 
             MVC.controladorMain.SetItemsEvents();
         }

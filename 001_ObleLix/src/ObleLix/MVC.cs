@@ -1,6 +1,7 @@
 using ObleLix.Controladores;
 using LANDABEX.Controladores;
 using LANDABEX.Controladores.MainForm;
+using LANDABEX.Controladores.Test;
 
 namespace ObleLix
 {
@@ -16,11 +17,18 @@ namespace ObleLix
         internal static ControladorTargetXML controladortargetXML;
         internal static ControladorOpenTest controladorOpentest;
         internal static ControladorBattery controladorBattery;
+        internal static ControladorExecuteTest controladorExecuteTest;
+        internal static ControladorRecepcionTest controladorRecepcionTest;
+        internal static ControladorOpenCLoseTest controladorOpenCLoseTest;
+        // Null until the issues of these jobs (stored tests, databases) create them.
+        internal static ControladorTCE controladorTCE;
+        internal static LANDABEX.dataBase.ControladorDB controladorDB;
+        internal static ControladorBase controladorSettings;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
         internal static ControladorBase controladorMainSettings;
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;
-        internal static ControladorBase controladorDBManagement;
+        internal static LANDABEX.Controladores.DB.ControladorDBManagement controladorDBManagement;
     }
 }

@@ -1,7 +1,6 @@
 using ObleLix.Controles;
-using Shared.Controls;
 using System;
-using ObleLix.MVC;
+using static ObleLix.MVC;
 using PrilaFen.Controls;
 using ObleLix.Forms;
 using Xamarin.Forms;

@@ -33,6 +33,14 @@ namespace ObleLix.Controladores
                     // lparam is the percentage of the device start shown by the connecting dialog.
                     Device.BeginInvokeOnMainThread(() => MVC.controladorConexion.setProgress((int)lparam));
                     break;
+                case WM_MESSAGES.WM_MESSAGE_RECEIVED:
+                    // The status codes of a test run go to the test page that is open.
+                    Seltetec.Libreria.CMDRecvFromIRQ cmdIRQ = (Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData;
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorExecuteTest.setMessageValue(cmdIRQ));
+                    break;
+                case WM_MESSAGES.WM_ASW_CONTACT_STATUS:
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorExecuteTest.setContactStatus());
+                    break;
                 case WM_MESSAGES.WM_FIRMWARE_VERSION_RECEIVED:
                     Device.BeginInvokeOnMainThread(() => MVC.controladorMain.CheckFirmwareProgammingAtBoot());
                     break;

@@ -81,6 +81,21 @@ namespace LANDABEX.CustomControls.CustomForms
             bclose.IsVisible = true;
         }
 
+        internal void setViewHeight(int _height)
+        {
+            panel.HeightRequest = SizeUtils.RequestHeight(_height);
+        }
+
+        internal void setViewWidth(int _width)
+        {
+            panel.WidthRequest = SizeUtils.RequestWidth(_width);
+        }
+
+        internal void setFooterVisible(bool _visible)
+        {
+            footer.IsVisible = _visible;
+        }
+
         internal void Show()
         {
             host.Children.Add(this, 0, System.Math.Max(1, host.ColumnDefinitions.Count), 0, System.Math.Max(1, host.RowDefinitions.Count));

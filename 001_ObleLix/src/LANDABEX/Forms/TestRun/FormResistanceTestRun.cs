@@ -1,12 +1,11 @@
 using ObleLix.Controles;
 using LANDABEX.Controles.TestRun;
-using ObleLix.MVC;
+using static ObleLix.MVC;
 using ObleLix.clases.Utils;
 using PrilaFen.Controls;
 using Xamarin.Forms;
 using Seltetec;
 using ObleLix.clases;
-using Seltetec.models;
 
 namespace LANDABEX.Forms.TestRun
 {

@@ -1,7 +1,5 @@
 using ObleLix.Controles;
-using ObleLix.CustomControl;
 using ObleLix.Forms;
-using LANDABEX.Controles.Measure;
 using LANDABEX.Controles.TestRun;
 using Xamarin.Forms;
 namespace LANDABEX.Forms.TestRun

@@ -33,7 +33,7 @@ namespace LANDABEX.classes.Conexiones
     /// instrument's settings text for the listener. Receiving is written with the network
     /// settings job.
     /// </summary>
-    internal class PipeTCP : PIPEConnection
+    internal partial class PipeTCP : PIPEConnection
     {
         internal bool modoBufferFile;
         protected IListenerCMD listener;
