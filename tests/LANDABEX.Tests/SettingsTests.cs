@@ -53,11 +53,14 @@ namespace LANDABEX.Tests
             host.WaitFor("button: Settings\n");
         }
 
-        /// <summary>Opens the test settings page as the test screens' settings button does.</summary>
+        /// <summary>Opens the test settings page with the settings button of the test selection.</summary>
         string OpenTestSettings()
         {
             Settings.Type_NUM_CONTROL = DeviceSettings.TYPE_CONTROL.PAD_CONTROL;
-            OnUi(() => { object c = Controller("controladorSettings"); Call(c, "Init"); Call(c, "Show"); });
+            Do("tap Execute test");
+            host.WaitFor("(FormSelectTestToRun)");
+            Do("tap menu24.png");
+            Do("tap sett");
             return host.WaitFor("(FormTestSettings)");
         }
 
@@ -160,7 +163,7 @@ namespace LANDABEX.Tests
             Do("type " + Entry(screen) + " 35");
             Do("tap Done");
             Do("tap OK");
-            host.WaitFor("(MainForm)");
+            host.WaitFor("(FormSelectTestToRun)");
 
             Assert.True(SpinWait.SpinUntil(() => Convert.ToInt32(ReadBack(11)) == 35, 5000));
             Assert.Equal((byte)4, ReadBack(7));

@@ -19,6 +19,15 @@ namespace LANDABEX.Controladores.Test
         {
             form = new FormSelectTestToRun();
             form.listOfTest.ItemSelected += ListOfTest_ItemSelected;
+            form.bsettings.Clicked += Bsettings_Clicked;
+        }
+
+        private async void Bsettings_Clicked(object sender, EventArgs e)
+        {
+            await ToastDlg.ShowLoading();
+            MVC.controladorSettings.Init();
+            MVC.controladorSettings.Show();
+            ToastDlg.Hide();
         }
 
         internal override void Show()
