@@ -8,8 +8,9 @@ namespace ObleLix.CustomControl
     /// <summary>
     /// A row of segments of which one is selected (SelectedSegment, -1 while none is). A touch on a
     /// segment selects it and raises SelectedSegmentChanged with its index; set() selects from code
-    /// without raising it. Unselected segments take TintColor/TintTextColor, the selected one
-    /// SelectedColor.
+    /// without raising it. As in a tinted segment bar, an unselected segment shows its text in
+    /// TintColor over the control's background (framed in TintColor when IsBorderedColor), and the
+    /// selected one is filled with SelectedColor (TintColor unless set) under TintTextColor text.
     /// </summary>
     public class SegmentControl : Grid
     {
@@ -18,8 +19,8 @@ namespace ObleLix.CustomControl
         private readonly List<Button> segmentos = new List<Button>();
         private int selectedSegment = -1;
         private double labelSize = FontUtils.getRelativeFontSize(14);
-        private Color tintColor = Color.White, tintTextColor = Color.Black;
-        private Color selectedColor = UIConstant.Colors.COLOR_SEGMENT_SELECTED;
+        private Color tintColor = Color.DarkCyan, tintTextColor = Color.White;
+        private Color? selectedColor;
         private bool isBorderedColor;
 
         public SegmentControl()
@@ -31,7 +32,7 @@ namespace ObleLix.CustomControl
 
         public Color TintColor { get { return tintColor; } set { tintColor = value; Pintar(); } }
         public Color TintTextColor { get { return tintTextColor; } set { tintTextColor = value; Pintar(); } }
-        public Color SelectedColor { get { return selectedColor; } set { selectedColor = value; Pintar(); } }
+        public Color SelectedColor { get { return selectedColor ?? tintColor; } set { selectedColor = value; Pintar(); } }
         public bool IsBorderedColor { get { return isBorderedColor; } set { isBorderedColor = value; Pintar(); } }
 
         public int SelectedSegment
@@ -76,9 +77,9 @@ namespace ObleLix.CustomControl
             for (int i = 0; i < segmentos.Count; i++)
             {
                 bool sel = i == selectedSegment;
-                segmentos[i].BackgroundColor = sel ? selectedColor : tintColor;
-                segmentos[i].TextColor = sel ? UIConstant.Colors.COLOR_TEXT_SEGMENT_SELECTED : tintTextColor;
-                segmentos[i].BorderColor = isBorderedColor ? tintTextColor : Color.Transparent;
+                segmentos[i].BackgroundColor = sel ? SelectedColor : Color.Transparent;
+                segmentos[i].TextColor = sel ? tintTextColor : tintColor;
+                segmentos[i].BorderColor = isBorderedColor ? tintColor : Color.Transparent;
                 segmentos[i].BorderWidth = isBorderedColor ? 1 : 0;
             }
         }
