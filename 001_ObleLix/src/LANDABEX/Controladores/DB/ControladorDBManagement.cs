@@ -10,7 +10,7 @@ using Xamarin.Forms;
 using ObleLix.Forms;
 using ObleLix.Forms.Dialogs;
 using ObleLix.Forms.Dialogs;
-using ScreenDetectDALBELIO.Andgads25_filemanager;
+using ScreenDetectDALBELIO.Alsaria_filemanager;
 using LANDABEX.CustomControls;
 using CyreTo;
 using static ObleLix.MVC;
