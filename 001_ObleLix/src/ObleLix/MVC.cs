@@ -22,5 +22,6 @@ namespace ObleLix
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;
         internal static ControladorBase controladorDBManagement;
+        internal static LANDABEX.dataBase.ControladorDB controladorDB;
     }
 }

@@ -7,8 +7,7 @@ using System.Threading.Tasks;
 using ObleLix.clases;
 using ObleLix.Controles;
 using ObleLix.Forms;
-using ObleLix.MVC;
-using ObleLix.Paneles;
+using static ObleLix.MVC;
 using ObleLix.Forms.MessageShow;
 using CyreTo;
 using Seltetec.Componentes;
@@ -17,12 +16,11 @@ using LANDABEX;
 using LANDABEX.clases.Traduccion;
 using LANDABEX.Controladores.Test;
 using VBDataStruct;
-using VBDataStruct.HAD_CON_GEN.Ensayos_Comprimidos;
+using static VBDataStruct.HAD_CON_GEN;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static LANDABEX.Forms.showTest.FormLoadedtestList;
 using LANDABEX.classes.IOChannel;
-using ObleLix.MVC.Configuracion;
 
 namespace LANDABEX.Forms.showTest
 {
@@ -147,6 +145,8 @@ namespace LANDABEX.Forms.showTest
             panel_botones.Children.Add(bSelect);
             panel_botones.Children.Add(bDelete);
             panel_botones.Children.Add(bShow);
+            panel_botones.Children.Add(bImportSelectedToDB);
+            panel_botones.Children.Add(bImportToDB);
             panel_botones.TranslationX = 10;
 
             // The buttons go in the last row of the base grid, not in the header and list grid

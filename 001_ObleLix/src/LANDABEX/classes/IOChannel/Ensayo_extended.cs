@@ -1,3 +1,6 @@
+using VBDataStruct;
+using static VBDataStruct.HAD_CON_GEN;
+
 namespace LANDABEX.classes.IOChannel
 {
     /// <summary>
@@ -7,5 +10,14 @@ namespace LANDABEX.classes.IOChannel
     public class Ensayo_extended
     {
         public ushort Model { get; set; }
+
+        public Ensayos_Comprimidos Ensayo { get; set; }
+
+        public SectorViewer SectorviewerOwner { get; set; }
+
+        public Ensayo_extended(Ensayos_Comprimidos _ensayo)
+        {
+            Ensayo = _ensayo;
+        }
     }
 }
