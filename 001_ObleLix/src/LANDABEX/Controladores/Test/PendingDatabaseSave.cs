@@ -15,6 +15,8 @@ namespace LANDABEX.dataBase
     {
         const int ERROR_NO_DATABASE = -1;
 
+        public DBManager.classes.Modelos.BaseDatos BD = null;
+
         internal bool IsSelected
         {
             get { return false; }
