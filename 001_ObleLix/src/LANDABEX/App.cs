@@ -57,6 +57,10 @@ namespace LANDABEX
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
             MVC.controladorBattery = new ControladorBattery();
+            MVC.controladorDB = new LANDABEX.dataBase.ControladorDB();
+            MVC.controladorAppSettings = new LANDABEX.Controladores.Settings.ControladorAppSettings();
+            MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
+            MVC.controladorExecuteTest = new LANDABEX.Controladores.Test.ControladorExecuteTest();
 
             MVC.controladorMain.SetItemsEvents();
         }
@@ -67,6 +71,7 @@ namespace LANDABEX
         public void Init()
         {
             MVC.controladorConexion.LoadConns();
+            MVC.controladorAppSettings.Load();
             StatusLANDABEX.UpdateDeviceName();
             mainForm.UpdateName();
             mainForm.EnableButtons(false);

@@ -1,6 +1,10 @@
 using ObleLix.Controladores;
 using LANDABEX.Controladores;
 using LANDABEX.Controladores.MainForm;
+using LANDABEX.Controladores.DB;
+using LANDABEX.Controladores.Settings;
+using LANDABEX.Controladores.Test;
+using LANDABEX.dataBase;
 
 namespace ObleLix
 {
@@ -21,6 +25,9 @@ namespace ObleLix
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;
-        internal static ControladorBase controladorDBManagement;
+        internal static ControladorDBManagement controladorDBManagement;
+        internal static ControladorDB controladorDB;
+        internal static ControladorAppSettings controladorAppSettings;
+        internal static ControladorExecuteTest controladorExecuteTest;
     }
 }

@@ -71,6 +71,13 @@ namespace ObleLix.Forms
         }
 
         /// <summary>
+        /// Sets the page's texts; pages that have them call it from their constructor.
+        /// </summary>
+        public virtual void Cargar_cadenas()
+        {
+        }
+
+        /// <summary>
         /// The page is told it is closing before it leaves the stack, and closed after.
         /// </summary>
         private async void Bacept_Clicked(object sender, System.EventArgs e)

@@ -10,7 +10,7 @@ using Xamarin.Forms;
 using ObleLix.Forms;
 using ObleLix.Forms.Dialogs;
 using ObleLix.Forms.Dialogs;
-using ScreenDetectDALBELIO.Andgads25_filemanager;
+using ScreenDetectDALBELIO.Alsaria_filemanager;
 using LANDABEX.CustomControls;
 using CyreTo;
 using static ObleLix.MVC;
@@ -550,7 +550,7 @@ namespace LANDABEX.Controladores.DB
             // The list form is pushed from the main thread.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await App.Instance.MDPage.ShowNoModal(formlist);               
+                await App.Instance.MDPage.ShowNoModal(formlist, false);               
             });
 
             MsgBox.MessageShow(false);
@@ -586,11 +586,11 @@ namespace LANDABEX.Controladores.DB
 
                 dbTest.Loadbuffers(controladorExecuteTest.time.ensayo_ejecutado, test);
                 dbTest.LoadCalibrationValues(controladorExecuteTest.time.ensayo_ejecutado, test);
-                // SetValuesAsCYMEVIA500 is applied to the current SectorviewerOwner, which is replaced
-                // by the new sectorviewer further down.
+                // A fresh test has no SectorviewerOwner yet; GetdataFromTestReceived builds the
+                // one that replaces it, with the CYMEVIA-500 gains for such a test.
                 if (controladorExecuteTest.time.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 // Time tests pass false here; resistance tests pass true.
@@ -673,7 +673,7 @@ namespace LANDABEX.Controladores.DB
                 dbTest.LoadCalibrationValues(controladorExecuteTest.resistencia.ensayo_ejecutado, test);
                 if (controladorExecuteTest.resistencia.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 SectorViewer sectorviewer = await controladorExecuteTest.resistencia.ensayo_ejecutado.GetdataFromTestReceived(testSettings, true);
@@ -732,7 +732,7 @@ namespace LANDABEX.Controladores.DB
                 dbTest.LoadCalibrationValues(controladorExecuteTest.time.ensayo_ejecutado, test);
                 if (controladorExecuteTest.time.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 SectorViewer sectorviewer = await controladorExecuteTest.time.ensayo_ejecutado.GetdataFromTestReceived(CYMEVIA700Core.Device.settings.testSettings, false);
@@ -799,7 +799,7 @@ namespace LANDABEX.Controladores.DB
                 dbTest.LoadCalibrationValues(controladorExecuteTest.resistencia.ensayo_ejecutado, test);
                 if (controladorExecuteTest.resistencia.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 SectorViewer sectorviewer = await controladorExecuteTest.resistencia.ensayo_ejecutado.GetdataFromTestReceived(CYMEVIA700Core.Device.settings.testSettings, true);

@@ -7,8 +7,7 @@ using System.Threading.Tasks;
 using ObleLix.clases;
 using ObleLix.Controles;
 using ObleLix.Forms;
-using ObleLix.MVC;
-using ObleLix.Paneles;
+using static ObleLix.MVC;
 using ObleLix.Forms.MessageShow;
 using CyreTo;
 using Seltetec.Componentes;
@@ -17,12 +16,11 @@ using LANDABEX;
 using LANDABEX.clases.Traduccion;
 using LANDABEX.Controladores.Test;
 using VBDataStruct;
-using VBDataStruct.HAD_CON_GEN.Ensayos_Comprimidos;
+using static VBDataStruct.HAD_CON_GEN;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static LANDABEX.Forms.showTest.FormLoadedtestList;
 using LANDABEX.classes.IOChannel;
-using ObleLix.MVC.Configuracion;
 
 namespace LANDABEX.Forms.showTest
 {

@@ -4,7 +4,7 @@ namespace LANDABEX.classes.IOChannel
     /// A test as the app keeps it. Model is the instrument model the test was made on (500, 600
     /// or 700); the test data itself comes with the test-run issues.
     /// </summary>
-    public class Ensayo_extended
+    public partial class Ensayo_extended
     {
         public ushort Model { get; set; }
     }
