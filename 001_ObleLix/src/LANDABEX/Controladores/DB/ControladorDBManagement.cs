@@ -307,12 +307,12 @@ namespace LANDABEX.Controladores.DB
                     }
                 }
                 MsgBox.MessageShow(false);
-                // The one-shot open callback is cleared only when the popup was accepted. A
-                // cancelled popup leaves FireEvent and FireEventIsOpen set for the next open.
-                FireEvent = false;
-                FireEventIsOpen = null;
-                CheckButtonImportEnabled();
             }
+            // The one-shot open callback is cleared whether the popup was accepted or cancelled,
+            // so it never fires on a later, unrelated open.
+            FireEvent = false;
+            FireEventIsOpen = null;
+            CheckButtonImportEnabled();
         }
 
         private async void Fm_FireEventSelected(string _fileoDir)
@@ -422,7 +422,7 @@ namespace LANDABEX.Controladores.DB
 
                                 // Every new database is seeded with one ModelDB row marked
                                 // MODEL700.
-                                controladorDB.servicesModeloBD.Agregar(new ModelDB { ModelValue = (ushort)ModelsDB.MODEL700 });
+                                controladorDB.servicesModeloBD.Agregar(new ModelDB { ModelValue = (ushort)ModelsDB.MODEL700 }).Wait();
 
                                 // se guarda la base de datos en el fichero de configuracion global.
                                 controladorAppSettings.Save(controladorDB.NombreBD);
