@@ -57,10 +57,14 @@ namespace LANDABEX
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
             MVC.controladorBattery = new ControladorBattery();
+            MVC.controladorSelectTest = new LANDABEX.Controladores.Test.ControladorSelectTest();
+            MVC.controladorExecuteTest = new LANDABEX.Controladores.Test.ControladorExecuteTest();
+            MVC.controladorRecepcionTest = new LANDABEX.Controladores.Test.ControladorRecepcionTest();
+            MVC.controladorOpenCLoseTest = new LANDABEX.Controladores.Test.ControladorOpenCLoseTest();
+            MVC.controladorTCE = new LANDABEX.Controladores.Test.ControladorTCE();
             MVC.controladorDB = new LANDABEX.dataBase.ControladorDB();
             MVC.controladorAppSettings = new LANDABEX.Controladores.Settings.ControladorAppSettings();
             MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
-            MVC.controladorExecuteTest = new LANDABEX.Controladores.Test.ControladorExecuteTest();
 
             MVC.controladorMain.SetItemsEvents();
         }

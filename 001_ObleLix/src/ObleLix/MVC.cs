@@ -20,14 +20,19 @@ namespace ObleLix
         internal static ControladorTargetXML controladortargetXML;
         internal static ControladorOpenTest controladorOpentest;
         internal static ControladorBattery controladorBattery;
+        internal static ControladorExecuteTest controladorExecuteTest;
+        internal static ControladorRecepcionTest controladorRecepcionTest;
+        internal static ControladorOpenCLoseTest controladorOpenCLoseTest;
+        // Null until the issue of its job (stored tests) creates it.
+        internal static ControladorTCE controladorTCE;
+        internal static ControladorDB controladorDB;
+        internal static ControladorBase controladorSettings;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
         internal static ControladorBase controladorMainSettings;
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;
         internal static ControladorDBManagement controladorDBManagement;
-        internal static ControladorDB controladorDB;
         internal static ControladorAppSettings controladorAppSettings;
-        internal static ControladorExecuteTest controladorExecuteTest;
     }
 }

@@ -1,78 +1,51 @@
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using LANDABEX.classes.IOChannel;
-using ObleLix;
 using ObleLix.Settings;
 using Seltetec.CoreSettings;
-using VBDataStruct;
 
-// The pieces of the test runs (issues 6 and 8) and of the test files (issue 11) that the database
-// page (ControladorDBManagement, FormLoadedtestList) names, in their smallest form so that page
-// builds before those issues land. Each issue's own code replaces them: this file goes then.
+// The pieces of the time test (issue 8) and of the test files (issue 11) that the database page
+// (ControladorDBManagement, FormLoadedtestList) names, in their smallest form so that page builds
+// before those issues land. Each issue's own code replaces them: this file goes then.
 
 namespace LANDABEX.classes.IOChannel
 {
     public partial class Ensayo_extended
     {
-        public HAD_CON_GEN.Ensayos_Comprimidos Ensayo;
-        public byte TypeTest { get; set; }
-        public ReceivedBuffer TestResults = new ReceivedBuffer();
-        public SectorViewer SectorviewerOwner { get; set; }
-        public float[] DatoEnc;
-
-        public bool IsCYMEVIA500Test
-        {
-            get { return Model == 500; }
-        }
-
-        public Ensayo_extended(HAD_CON_GEN.Ensayos_Comprimidos _ensayo)
-        {
-            Ensayo = _ensayo;
-        }
-
         /// <summary>
-        /// A SectorViewer over the received buffers, with the settings' calibration gains; time
-        /// tests get their contact and coil-current data decoded.
+        /// The encoder curve of a time test (issue 8).
         /// </summary>
-        public Task<SectorViewer> GetdataFromTestReceived(TestSettings _settings, bool _isResistance)
-        {
-            SectorViewer sv = IsCYMEVIA500Test ? new SectorViewerCYMEVIA500() : new SectorViewer();
-            if (IsCYMEVIA500Test)
-                sv.SetValuesAsCYMEVIA500();
-            sv.G_V_REF = _settings.CalibracionVRef;
-            sv.GI_TRIP = _settings.CalibracionITrip;
-            sv.GI_CLOSE = _settings.CalibracionIClose;
-            sv.TagEnsayo = _settings;
-            if (!_isResistance)
-            {
-                sv.ProcesaDatosBinarios(TestResults[ReceivedBuffer.BUFFER_CONTACT_STATUS], _settings);
-                sv.ProcesaDatosAnalogicos(TestResults[ReceivedBuffer.BUFFER_ICLOSE_ITRIP], _settings, false);
-            }
-            return Task.FromResult(sv);
-        }
+        public float[] DatoEnc;
     }
 }
 
 namespace LANDABEX.Controladores.Test
 {
     /// <summary>
-    /// The run controllers of the two tests: time (issue 8) and resistance (issue 6).
+    /// A stored time test has no page to go to until the time test (issue 8) brings one: the
+    /// test is made from its settings and not shown.
     /// </summary>
-    public class ControladorExecuteTest
+    public partial class ControladorExecuteTimeTest
     {
-        internal dynamic time;
-        internal dynamic resistencia;
-
-        public bool IsTimeTest(byte _typeTest)
+        internal dynamic form
         {
-            return LANDABEX.Targets.CONST.ID_TEST.IsTestWithTime(_typeTest);
+            get { return _form; }
         }
 
-        public void setTimeTest()
+        public bool InitFromDBtest()
         {
+            ensayo_ejecutado = new Ensayo_extended(Seltetec.Componentes.CYMEVIA700Core.Device.settings.testSettings);
+            ensayo_ejecutado.TypeTest = 0;
+            return false;
         }
 
-        public void setResistanceTest()
+        public bool ShowFromDBtest(TestSettings _testsettings, EncoderSettings _encoder)
+        {
+            ensayo_ejecutado = new Ensayo_extended(_testsettings);
+            ensayo_ejecutado.TypeTest = 0;
+            return false;
+        }
+
+        internal void ComprobarLineaDePretrigger(TestSettings _testsettings)
         {
         }
     }
