@@ -71,7 +71,7 @@ namespace ObleLix.Forms
         }
 
         /// <summary>
-        /// Sets the page's texts; pages that have texts call their override from their constructor.
+        /// Puts the page's texts in the current language; a page calls it when it is built.
         /// </summary>
         public virtual void Cargar_cadenas()
         {
