@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using ObleLix;
 using ObleLix.Controladores;
+using ObleLix.Settings;
+using VBDataStruct;
 using Seltetec.clases;
 using LANDABEX.classes.IOChannel;
 using LANDABEX.Forms.showTest;
@@ -55,8 +58,42 @@ namespace LANDABEX.Controladores.Test
         {
             if (controladorDB.IsSelected)
             {
-                controladorDB.SaveTest_V2_async(ListaEnsayos[index], false).Wait();
+                controladorDB.SaveTest_V2_async(EnsayoParaBD(ListaEnsayos[index]), false).Wait();
             }
+        }
+
+        /// <summary>
+        /// A file test as the database keeps a test received from the instrument: the settings
+        /// with their indexes from 0 (TestSettings.CopyFrom; the file numbers them from 1), the
+        /// contact states (buffer 0, one byte per sample) and the coil currents (buffer 3: trip
+        /// then close, 2000 samples each of two bytes, low bits first) of the decoded record.
+        /// </summary>
+        internal Ensayo_extended EnsayoParaBD(Ensayo_extended _ensayo)
+        {
+            TestSettings settings = new TestSettings();
+            settings.CopyFrom(_ensayo.Ensayo);
+            Ensayo_extended ensayo = new Ensayo_extended(settings);
+            ensayo.Model = _ensayo.Model;
+            ensayo.TypeTest = 0;
+
+            SectorViewer viewer = _ensayo.SectorviewerOwner;
+            int muestras = viewer.select_tiempo() * 10;
+            for (int i = 0; i < muestras; i++)
+                ensayo.TestResults[ReceivedBuffer.BUFFER_CONTACT_STATUS].Add(viewer.DatosEnsayo[i]);
+            ensayo.TestResults.setSizeOfBuffer(ReceivedBuffer.BUFFER_CONTACT_STATUS, (uint)muestras);
+
+            byte[] corrientes = new byte[8000];
+            for (int k = 0; k < 2000; k++)
+            {
+                int p = SectorViewer.PAG_ANALOG_INI * 128 + k * 4;
+                corrientes[2 * k] = viewer.DatosEnsayo[p + 3];
+                corrientes[2 * k + 1] = viewer.DatosEnsayo[p + 2];
+                corrientes[4000 + 2 * k] = viewer.DatosEnsayo[p + 1];
+                corrientes[4000 + 2 * k + 1] = viewer.DatosEnsayo[p];
+            }
+            ensayo.TestResults[ReceivedBuffer.BUFFER_ICLOSE_ITRIP].AddRange(corrientes);
+            ensayo.TestResults.setSizeOfBuffer(ReceivedBuffer.BUFFER_ICLOSE_ITRIP, (uint)corrientes.Length);
+            return ensayo;
         }
     }
 }
