@@ -23,9 +23,9 @@ namespace ObleLix
         // Null until the issues of these jobs (stored tests, databases) create them.
         internal static ControladorTCE controladorTCE;
         internal static LANDABEX.dataBase.ControladorDB controladorDB;
-        internal static ControladorBase controladorSettings;
+        internal static ControladorMainSettings controladorMainSettings;
+        internal static ControladorSettings controladorSettings;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
-        internal static ControladorBase controladorMainSettings;
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;
