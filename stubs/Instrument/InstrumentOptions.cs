@@ -5,7 +5,7 @@ namespace Instrument
 {
     /// <summary>What the instrument stand-in is at power-on. Everything it answers is computed from these and
     /// from what the app writes afterwards.</summary>
-    public class InstrumentOptions
+    public partial class InstrumentOptions
     {
         /// <summary>Six digits, stored in the instrument's EEPROM at address 0.</summary>
         public string SerialNumber = "123456";

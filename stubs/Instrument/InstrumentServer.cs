@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace Instrument
 {
-    public class InstrumentServer
+    public partial class InstrumentServer
     {
         public const int DISCOVERY_PORT = 6501;
         public const int COMMAND_PORT = 1661;
@@ -67,6 +67,7 @@ namespace Instrument
             // Calibration values a factory-adjusted unit holds: gains 1, offsets 0.
             foreach (ushort id in new ushort[] { 3, 4, 5, 6, 51, 52, 53, 54, 61, 62 }) SetVariable(id, 3, BitConverter.GetBytes(1f));
             foreach (ushort id in new ushort[] { 1, 2, 63, 64 }) SetVariable(id, 3, BitConverter.GetBytes(0f));
+            InitTce();
         }
 
         public InstrumentOptions Options { get { return options; } }
@@ -439,7 +440,7 @@ namespace Instrument
                 case 0x14: // stored-test functions: refused while locked
                     if (d.Length >= 1 && (d[0] == 2 || d[0] == 3) && IsLockedNow())
                         return Packet(0x30, 0, STATUS_LOCKED, 0x14, d[0], d.Length > 1 ? d[1] : (byte)0);
-                    return null;
+                    return StoredTestFunction(session, d);
             }
             return null;
         }

@@ -15,6 +15,7 @@ namespace Instrument
             {
                 switch (args[i])
                 {
+                    case "--stored-tests": options.StoredTests = int.Parse(args[++i]); break;
                     case "--serial": options.SerialNumber = args[++i]; break;
                     case "--model": options.Model = (byte)(args[++i].StartsWith("6") ? 6 : 7); break;
                     case "--firmware": options.FirmwareVersion = float.Parse(args[++i], CultureInfo.InvariantCulture); break;

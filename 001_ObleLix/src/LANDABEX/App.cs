@@ -53,6 +53,9 @@ namespace LANDABEX
             MVC.controladorMain = new ControladorPrincipal();
             MVC.controladorMain.setFormControl(mainForm);
             MVC.controladorConexion = new ControladorConexion();
+            MVC.controladorMantenimiento = new ControladorMantenimiento();
+            MVC.controladorTCE = new LANDABEX.Controladores.Test.ControladorTCE();
+            MVC.controladorManagementTestTCE = new LANDABEX.Controladores.Test.ControladorManagementTestTCE();
             MVC.controladorAlarm = new ControladorAlarm();
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();

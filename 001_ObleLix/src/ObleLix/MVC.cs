@@ -11,6 +11,8 @@ namespace ObleLix
     {
         internal static ControladorTraduccion controladorTraduccion;
         internal static ControladorPrincipal controladorMain;
+        internal static LANDABEX.Controladores.Test.ControladorTCE controladorTCE;
+        internal static LANDABEX.Controladores.Test.ControladorManagementTestTCE controladorManagementTestTCE;
         internal static ControladorConexion controladorConexion;
         internal static ControladorAlarm controladorAlarm;
         internal static ControladorTargetXML controladortargetXML;

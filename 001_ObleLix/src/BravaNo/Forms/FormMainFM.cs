@@ -1,11 +1,9 @@
 using System;
 using ObleLix.Controles;
 using ObleLix.Forms;
-using ObleLix.MVC;
-using ObleLix.VBDataStruct;
+using static ObleLix.MVC;
 using ObleLix.Controles;
 using DBManager;
-using PrilaFen.FileManager;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -122,6 +120,7 @@ namespace  BravaNo.Forms
             Addbutton(bImport);
             Addbutton(bShare);
             Addbutton(bImportDBtoLocalSite);
+            Addbutton(bTCETest);
             
             var sl = new StackLayout
             {

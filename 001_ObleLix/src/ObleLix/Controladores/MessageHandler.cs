@@ -36,6 +36,18 @@ namespace ObleLix.Controladores
                 case WM_MESSAGES.WM_FIRMWARE_VERSION_RECEIVED:
                     Device.BeginInvokeOnMainThread(() => MVC.controladorMain.CheckFirmwareProgammingAtBoot());
                     break;
+                case WM_MESSAGES.WM_READ_DATA_RECEIVED:
+                    // The TCE variables (44-50) go to the TCE controller, which waits for them.
+                    Seltetec.Libreria.CMDRecvFromIRQ cmdRead = (Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData;
+                    if (Seltetec.Libreria.CMDRecvFromIRQ.IsTCEValue(cmdRead.variable_Id))
+                        MVC.controladorTCE.setValue(cmdRead);
+                    break;
+                case WM_MESSAGES.WM_NFE_ANSWER:
+                    // Answers to the stored-test functions (command 20, subcommands 1-3).
+                    Seltetec.Libreria.DecodeNFECommand nfe = ((Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData).DecodeAsNFE();
+                    if (LANDABEX.Targets.CONST.FUNCTION_SUBCMDS.IsFunctionSubcommand(nfe.cmdEnviodelNFE, nfe.subcmdEnviodelNFE))
+                        Device.BeginInvokeOnMainThread(() => MVC.controladorManagementTestTCE.setSatusReceived(nfe));
+                    break;
             }
         }
     }

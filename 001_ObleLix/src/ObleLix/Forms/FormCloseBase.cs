@@ -71,6 +71,13 @@ namespace ObleLix.Forms
         }
 
         /// <summary>
+        /// Puts the page's texts in the current language; a page calls it when it is built.
+        /// </summary>
+        public virtual void Cargar_cadenas()
+        {
+        }
+
+        /// <summary>
         /// The page is told it is closing before it leaves the stack, and closed after.
         /// </summary>
         private async void Bacept_Clicked(object sender, System.EventArgs e)

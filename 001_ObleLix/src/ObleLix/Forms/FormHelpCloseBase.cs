@@ -32,5 +32,12 @@ namespace ObleLix.Forms
         {
             slbase.Children.Add(_view);
         }
+
+        /// <summary>
+        /// Keeps what the page's controls hold; a page with nothing to keep leaves it empty.
+        /// </summary>
+        public virtual void SaveData()
+        {
+        }
     }
 }

@@ -1,7 +1,7 @@
+using ObleLix;
 using ObleLix.Settings;
 using Seltetec.clases;
 using LANDABEX.Forms.Configuracion;
-using QUASARCore.Controladores;
 using CyreTo;
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using static ObleLix.MVC;
-using static LANDABEX.clases.Traduccion;
+using LANDABEX.clases.Traduccion;
 
 namespace LANDABEX.Controladores.Test
 {
@@ -40,6 +40,7 @@ namespace LANDABEX.Controladores.Test
 
             try
             {
+                BufferData = new ReceivedBufferTCE();
                 formListofTCE = new FormTCEListOfTest();
                 formListofTCE.FirePushedAcceptButton += FormListofTCE_FirePushedAcceptButton;
                 formListofTCE.listofTestTCE.ItemSelected += ListofTestTCE_ItemSelected;
@@ -228,8 +229,8 @@ namespace LANDABEX.Controladores.Test
                             // After RemoveAt the later entries shift down by one, so the old index
                             // no longer names the same test and is cleared.
                             IndexOfSelectedTest = NONE;
-                            formListofTCE.bDelete.IsEnabled = IndexOfSelectedTest > NONE;
-                            formListofTCE.bLoad.IsEnabled = IndexOfSelectedTest > NONE;
+                            formListofTCE?.bDelete.IsEnabled = IndexOfSelectedTest > NONE;
+                            formListofTCE?.bLoad.IsEnabled = IndexOfSelectedTest > NONE;
 
                         }
                         else
@@ -253,12 +254,13 @@ namespace LANDABEX.Controladores.Test
         }
 
         /// <summary>
-        /// Drops the form and the buffer. getDataAsync uses ?. so frames arriving afterwards are
-        /// not stored.
+        /// Drops the form, the selection and the buffer (ShowTCEFormList makes a new one).
+        /// getDataAsync uses ?. so frames arriving afterwards are not stored.
         /// </summary>
         private void FormListofTCE_FirePushedAcceptButton()
         {
             formListofTCE = null;
+            IndexOfSelectedTest = NONE;
             BufferData = null;
 
         }

@@ -1,6 +1,6 @@
 using ObleLix.Controles;
 using ObleLix.Forms;
-using ObleLix.MVC;
+using static ObleLix.MVC;
 using LANDABEX.Controles.Settings;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,7 +1,7 @@
 using ObleLix.Forms.Dialogs;
 using ObleLix.Controles;
 using ObleLix.Forms;
-using ObleLix.MVC;
+using static ObleLix.MVC;
 using Seltetec.clases;
 using System;
 using Xamarin.Essentials;

@@ -29,5 +29,13 @@ namespace ObleLix.Forms.Dialogs
             UserDialogs.Instance.Toast(_text);
             return Task.CompletedTask;
         }
+
+        /// <summary>
+        /// An error notice is a toast like any other; the flag only tells the caller's intent.
+        /// </summary>
+        public static Task Show(string _text, bool _isError)
+        {
+            return Show(_text);
+        }
     }
 }
