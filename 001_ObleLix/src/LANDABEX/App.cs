@@ -56,6 +56,8 @@ namespace LANDABEX
             MVC.controladorMain = new ControladorPrincipal();
             MVC.controladorMain.setFormControl(mainForm);
             MVC.controladorConexion = new ControladorConexion();
+            MVC.controladorMantenimiento = new ControladorMantenimiento();
+            MVC.controladorManagementTestTCE = new LANDABEX.Controladores.Test.ControladorManagementTestTCE();
             MVC.controladorAlarm = new ControladorAlarm();
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
