@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace Instrument
 {
-    public class InstrumentServer
+    public partial class InstrumentServer
     {
         public const int DISCOVERY_PORT = 6501;
         public const int COMMAND_PORT = 1661;
@@ -67,6 +67,7 @@ namespace Instrument
             // Calibration values a factory-adjusted unit holds: gains 1, offsets 0.
             foreach (ushort id in new ushort[] { 3, 4, 5, 6, 51, 52, 53, 54, 61, 62 }) SetVariable(id, 3, BitConverter.GetBytes(1f));
             foreach (ushort id in new ushort[] { 1, 2, 63, 64 }) SetVariable(id, 3, BitConverter.GetBytes(0f));
+            InitTce();
         }
 
         public InstrumentOptions Options { get { return options; } }
@@ -318,6 +319,7 @@ namespace Instrument
                         SetVariable(41, 1, new byte[] { 0 });
                     }
                     break;
+                case 9: OpenPipeSession(session); break;
                 case 4:
                 case 5:
                 case 7: // the IOControls the app waits on: acknowledge with a non-zero first byte
@@ -433,13 +435,13 @@ namespace Instrument
                         case 2: mainContacts = 1; break;
                         case 3: if (d.Length >= 3 && d[1] < 2) auxSetting[d[1]] = d[2]; break;
                         case 4:
-                        case 5: StartOrStopTest(session); break;
+                        case 5: PrepareTest(d); StartOrStopTest(session); break;
                     }
                     return null;
                 case 0x14: // stored-test functions: refused while locked
                     if (d.Length >= 1 && (d[0] == 2 || d[0] == 3) && IsLockedNow())
                         return Packet(0x30, 0, STATUS_LOCKED, 0x14, d[0], d.Length > 1 ? d[1] : (byte)0);
-                    return null;
+                    return StoredTestFunction(session, d);
             }
             return null;
         }
@@ -582,7 +584,7 @@ namespace Instrument
             SendIrq(session, Packet(0x2A, STATUS_STARTING));
             Run(() =>
             {
-                Thread.Sleep(100);
+                Thread.Sleep(options.StartingMs);
                 lock (state) { if (!session.TestRunning || session.TestGeneration != generation) return; }
                 SendIrq(session, Packet(0x2A, STATUS_IN_PROGRESS));
                 Thread.Sleep(300);
@@ -591,6 +593,7 @@ namespace Instrument
                     if (!session.TestRunning || session.TestGeneration != generation) return;
                     session.TestRunning = false;
                 }
+                OnTestDone();
                 SendIrq(session, Packet(0x2A, STATUS_DONE));
             });
         }

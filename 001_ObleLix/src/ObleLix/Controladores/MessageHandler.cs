@@ -33,6 +33,14 @@ namespace ObleLix.Controladores
                     // lparam is the percentage of the device start shown by the connecting dialog.
                     Device.BeginInvokeOnMainThread(() => MVC.controladorConexion.setProgress((int)lparam));
                     break;
+                case WM_MESSAGES.WM_MESSAGE_RECEIVED:
+                    // The status codes of a test run go to the test page that is open.
+                    Seltetec.Libreria.CMDRecvFromIRQ cmdIRQ = (Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData;
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorExecuteTest.setMessageValue(cmdIRQ));
+                    break;
+                case WM_MESSAGES.WM_ASW_CONTACT_STATUS:
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorExecuteTest.setContactStatus());
+                    break;
                 case WM_MESSAGES.WM_FIRMWARE_VERSION_RECEIVED:
                     // The version answer carries the model: the menu header shows the instrument's
                     // name and serial from here on.
@@ -49,6 +57,18 @@ namespace ObleLix.Controladores
                     break;
                 case WM_MESSAGES.WM_BATTERY_INFO_RECEIVED:
                     Device.BeginInvokeOnMainThread(() => MVC.controladorBattery.SetBatteryValues());
+                    break;
+                case WM_MESSAGES.WM_READ_DATA_RECEIVED:
+                    // The TCE variables (44-50) go to the TCE controller, which waits for them.
+                    Seltetec.Libreria.CMDRecvFromIRQ cmdRead = (Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData;
+                    if (Seltetec.Libreria.CMDRecvFromIRQ.IsTCEValue(cmdRead.variable_Id))
+                        MVC.controladorTCE.setValue(cmdRead);
+                    break;
+                case WM_MESSAGES.WM_NFE_ANSWER:
+                    // Answers to the stored-test functions (command 20, subcommands 1-3).
+                    Seltetec.Libreria.DecodeNFECommand nfe = ((Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData).DecodeAsNFE();
+                    if (LANDABEX.Targets.CONST.FUNCTION_SUBCMDS.IsFunctionSubcommand(nfe.cmdEnviodelNFE, nfe.subcmdEnviodelNFE))
+                        Device.BeginInvokeOnMainThread(() => MVC.controladorManagementTestTCE.setSatusReceived(nfe));
                     break;
             }
         }
