@@ -18,6 +18,9 @@ namespace Instrument
         public float TestCurrent = 100f;
         /// <summary>Milliseconds between status 28 (starting) and 3 (in progress).</summary>
         public int StartingMs = 100;
+        /// <summary>The status a run ends with: 4 (done) unless the breaker fails it (e.g. 1 error during test,
+        /// 21 fail test) or the run stops inside (255).</summary>
+        public byte EndStatus = InstrumentServer.STATUS_DONE;
         /// <summary>Faults: this many result frames, counted from the last, never reach the pipe.</summary>
         public int ResultFramesLost = 0;
         /// <summary>Faults: the last result frame carries fewer bytes than a record.</summary>
@@ -49,13 +52,15 @@ namespace Instrument
             if (d.Length > 1) runningTestId = d[1];
         }
 
-        /// <summary>A test completed: its buffers wait for the app's pipe session.</summary>
-        void OnTestDone()
+        /// <summary>A test's run ended: returns the status it ends with. Done (4): its buffers wait for the app's
+        /// pipe session; any other end status leaves no data.</summary>
+        byte OnTestDone()
         {
             lock (state)
             {
                 resultFrames.Clear();
-                resultFrames.AddRange(TestFrames(runningTestId));
+                if (options.EndStatus == STATUS_DONE) resultFrames.AddRange(TestFrames(runningTestId));
+                return options.EndStatus;
             }
         }
 

@@ -562,7 +562,7 @@ namespace Instrument
         }
 
         /// <summary>Action 4 starts a test, or stops the one running. Locked: status 225 and no test. Otherwise
-        /// statuses 28, 3, then 4 when it completes (5 if stopped first); each start uses one counted execution.</summary>
+        /// statuses 28, 3, then its end status (OnTestDone; 5 if stopped first); each start uses one counted execution.</summary>
         void StartOrStopTest(Session session)
         {
             if (session.TestRunning)
@@ -592,8 +592,7 @@ namespace Instrument
                     if (!session.TestRunning || session.TestGeneration != generation) return;
                     session.TestRunning = false;
                 }
-                OnTestDone();
-                SendIrq(session, Packet(0x2A, STATUS_DONE));
+                SendIrq(session, Packet(0x2A, OnTestDone()));
             });
         }
 
