@@ -56,6 +56,8 @@ namespace LANDABEX
             MVC.controladorMain = new ControladorPrincipal();
             MVC.controladorMain.setFormControl(mainForm);
             MVC.controladorConexion = new ControladorConexion();
+            MVC.controladorMantenimiento = new ControladorMantenimiento();
+            MVC.controladorManagementTestTCE = new LANDABEX.Controladores.Test.ControladorManagementTestTCE();
             MVC.controladorAlarm = new ControladorAlarm();
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
@@ -66,6 +68,7 @@ namespace LANDABEX
             MVC.controladorOpenCLoseTest = new LANDABEX.Controladores.Test.ControladorOpenCLoseTest();
             MVC.controladorTCE = new LANDABEX.Controladores.Test.ControladorTCE();
             MVC.controladorDB = new LANDABEX.dataBase.ControladorDB();
+            MVC.controladorAppSettings = new LANDABEX.Controladores.Settings.ControladorAppSettings();
             MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
             MVC.controladorMainSettings = new ControladorMainSettings();
             MVC.controladorSettings = new ControladorSettings();
@@ -79,6 +82,7 @@ namespace LANDABEX
         public void Init()
         {
             MVC.controladorConexion.LoadConns();
+            MVC.controladorAppSettings.Load();
             StatusLANDABEX.UpdateDeviceName();
             mainForm.UpdateName();
             mainForm.EnableButtons(false);

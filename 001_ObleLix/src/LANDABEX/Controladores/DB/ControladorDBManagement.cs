@@ -307,12 +307,12 @@ namespace LANDABEX.Controladores.DB
                     }
                 }
                 MsgBox.MessageShow(false);
-                // The one-shot open callback is cleared only when the popup was accepted. A
-                // cancelled popup leaves FireEvent and FireEventIsOpen set for the next open.
-                FireEvent = false;
-                FireEventIsOpen = null;
-                CheckButtonImportEnabled();
             }
+            // The one-shot open callback is cleared whether the popup was accepted or cancelled,
+            // so it never fires on a later, unrelated open.
+            FireEvent = false;
+            FireEventIsOpen = null;
+            CheckButtonImportEnabled();
         }
 
         private async void Fm_FireEventSelected(string _fileoDir)
@@ -422,7 +422,7 @@ namespace LANDABEX.Controladores.DB
 
                                 // Every new database is seeded with one ModelDB row marked
                                 // MODEL700.
-                                controladorDB.servicesModeloBD.Agregar(new ModelDB { ModelValue = (ushort)ModelsDB.MODEL700 });
+                                controladorDB.servicesModeloBD.Agregar(new ModelDB { ModelValue = (ushort)ModelsDB.MODEL700 }).Wait();
 
                                 // se guarda la base de datos en el fichero de configuracion global.
                                 controladorAppSettings.Save(controladorDB.NombreBD);
@@ -550,7 +550,7 @@ namespace LANDABEX.Controladores.DB
             // The list form is pushed from the main thread.
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await App.Instance.MDPage.ShowNoModal(formlist);               
+                await App.Instance.MDPage.ShowNoModal(formlist, false);               
             });
 
             MsgBox.MessageShow(false);
@@ -586,11 +586,11 @@ namespace LANDABEX.Controladores.DB
 
                 dbTest.Loadbuffers(controladorExecuteTest.time.ensayo_ejecutado, test);
                 dbTest.LoadCalibrationValues(controladorExecuteTest.time.ensayo_ejecutado, test);
-                // SetValuesAsCYMEVIA500 is applied to the current SectorviewerOwner, which is replaced
-                // by the new sectorviewer further down.
+                // A fresh test has no SectorviewerOwner yet; GetdataFromTestReceived builds the
+                // one that replaces it, with the CYMEVIA-500 gains for such a test.
                 if (controladorExecuteTest.time.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 // Time tests pass false here; resistance tests pass true.
@@ -673,7 +673,7 @@ namespace LANDABEX.Controladores.DB
                 dbTest.LoadCalibrationValues(controladorExecuteTest.resistencia.ensayo_ejecutado, test);
                 if (controladorExecuteTest.resistencia.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 SectorViewer sectorviewer = await controladorExecuteTest.resistencia.ensayo_ejecutado.GetdataFromTestReceived(testSettings, true);
@@ -732,7 +732,7 @@ namespace LANDABEX.Controladores.DB
                 dbTest.LoadCalibrationValues(controladorExecuteTest.time.ensayo_ejecutado, test);
                 if (controladorExecuteTest.time.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.time.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 SectorViewer sectorviewer = await controladorExecuteTest.time.ensayo_ejecutado.GetdataFromTestReceived(CYMEVIA700Core.Device.settings.testSettings, false);
@@ -799,7 +799,7 @@ namespace LANDABEX.Controladores.DB
                 dbTest.LoadCalibrationValues(controladorExecuteTest.resistencia.ensayo_ejecutado, test);
                 if (controladorExecuteTest.resistencia.ensayo_ejecutado.IsCYMEVIA500Test)
                 {
-                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner.SetValuesAsCYMEVIA500();
+                    controladorExecuteTest.resistencia.ensayo_ejecutado.SectorviewerOwner?.SetValuesAsCYMEVIA500();
                 }
 
                 SectorViewer sectorviewer = await controladorExecuteTest.resistencia.ensayo_ejecutado.GetdataFromTestReceived(CYMEVIA700Core.Device.settings.testSettings, true);

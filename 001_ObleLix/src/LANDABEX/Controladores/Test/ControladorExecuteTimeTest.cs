@@ -6,7 +6,7 @@ namespace LANDABEX.Controladores.Test
     /// The time test run (test id 0). Its page, run and plots come with the time-test issue; until
     /// then it has no page, so Init says there is nothing to show.
     /// </summary>
-    public class ControladorExecuteTimeTest : ControladorExecuteTestBase
+    public partial class ControladorExecuteTimeTest : ControladorExecuteTestBase
     {
         public ControladorExecuteTimeTest() : base()
         {
