@@ -162,13 +162,21 @@ namespace LANDABEX.Tests
             Assert.True(File.Exists(DBFile("Sub2")));
         }
 
-        /// <summary>A resistance test as its run leaves it: the settings it ran with and the
-        /// result-variables buffer.</summary>
+        /// <summary>A resistance test as its run leaves it: the settings it ran with, the three
+        /// contact records of the result-variables buffer (as the instrument sends them) and the
+        /// resistances the run decodes from them.</summary>
         static Ensayo_extended ResistanceRun()
         {
             var settings = new TestSettings { NombreEstacion = "North", NombreCircuito = "Feeder 4", RefInterrtptor = "BK-12", ID_Operador = "Ana", CalibracionVRef = 1.05f };
             var ensayo = new Ensayo_extended(settings) { TypeTest = 1, Model = 700 };
-            ensayo.TestResults[4].AddRange(new byte[] { 0x31, 0x32, 0x33 });
+            foreach (float ohm in new[] { 85e-6f, 92e-6f, 88e-6f })
+            {
+                ensayo.TestResults[4].Add(4);
+                ensayo.TestResults[4].AddRange(BitConverter.GetBytes(ohm * 100f));
+                ensayo.TestResults[4].AddRange(BitConverter.GetBytes(100f));
+                ensayo.TestResults[4].AddRange(new byte[8]);
+            }
+            Assert.True(ensayo.GetDatosVariables(settings));
             return ensayo;
         }
 
@@ -189,8 +197,27 @@ namespace LANDABEX.Tests
             var test = db.servicesTests.ObtenerTabla().Result.Single();
             Assert.Equal(("North", station.Id, "Feeder 4", breaker.Id, "BK-12"), (station.Name, breaker.IdStation, breaker.Name, plan.IdBreaker, plan.Name));
             Assert.Equal(plan.Id, test.IdTestPlan);
-            Assert.Equal(new byte[] { 0x31, 0x32, 0x33 }, test.BufferResultVariables);
+            Assert.Equal(51, test.BufferResultVariables.Length);
+            Assert.Equal("85.0\u0018\u0019", test.Rcnt1);
             Assert.Equal(1.05f, BitConverter.ToSingle(test.CalibrationValuesBytes, Test.POS_CAL_VREF * 4));
+        }
+
+        [Fact]
+        public void ShowStoredResistanceTest_ItsPageWithTheStoredResults()
+        {
+            StartToDatabases();
+            Create("Sub1");
+            host.WaitFor("button: Close database\n");
+            Assert.True(MVC.controladorDB.SaveTest_V2_async(ResistanceRun(), true).Result.IsOk);
+            host.Do("tap Stored tests");
+            string screen = host.WaitFor("(FormLoadedtestList)");
+
+            host.Do("pick " + Num(screen, "row: "));
+            host.Do("tap Show");
+
+            host.WaitFor("(FormResistanceTestRun)");
+            screen = host.WaitFor("R1: 85.0");
+            Assert.Contains("R2: 92.0", screen);
         }
 
         [Fact]

@@ -105,12 +105,14 @@ namespace LANDABEX.Controladores.Test
         }
 
         /// <summary>
-        /// The refresh-at-load flag is used once, at the first appearance.
+        /// The refresh-at-load flag is used once, at the first appearance: a test from the
+        /// database shows the results it was stored with.
         /// </summary>
         private void Form_Appearing(object sender, EventArgs e)
         {
             if (form.IsRefreshPlotEnabledAtLoading)
             {
+                form.dataTest.setValuesForResistance(ensayo_ejecutado);
                 form.IsRefreshPlotEnabledAtLoading = false;
             }
         }
