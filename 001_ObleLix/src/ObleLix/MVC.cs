@@ -26,9 +26,9 @@ namespace ObleLix
         // Null until the issue of its job (stored tests) creates it.
         internal static ControladorTCE controladorTCE;
         internal static ControladorDB controladorDB;
-        internal static ControladorBase controladorSettings;
+        internal static ControladorMainSettings controladorMainSettings;
+        internal static ControladorSettings controladorSettings;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
-        internal static ControladorBase controladorMainSettings;
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;

@@ -1,11 +1,10 @@
-using System.Collections.Generic;
 using LANDABEX.classes.IOChannel;
 using ObleLix.Settings;
 using Seltetec.CoreSettings;
 
-// The pieces of the time test (issue 8) and of the test files (issue 11) that the database page
-// (ControladorDBManagement, FormLoadedtestList) names, in their smallest form so that page builds
-// before those issues land. Each issue's own code replaces them: this file goes then.
+// The pieces of the time test (issue 8) that the database page (ControladorDBManagement) names,
+// in their smallest form so that page builds before that issue lands. Its own code replaces them:
+// this file goes then.
 
 namespace LANDABEX.classes.IOChannel
 {
@@ -63,30 +62,5 @@ namespace LANDABEX.Controladores.Test
         public bool GetDataForVoltageMeasure(Ensayo_extended _ensayo, TestSettings _settings, EncoderSettings _encoder) { return false; }
         public bool GetDataForCurrentMeasure(Ensayo_extended _ensayo) { return false; }
         public bool GetDataForCurrentMeasure(Ensayo_extended _ensayo, TestSettings _settings, EncoderSettings _encoder) { return false; }
-    }
-
-    /// <summary>
-    /// A legacy test file's tests (issue 11).
-    /// </summary>
-    public class ControladorTest
-    {
-        internal dynamic iochannel;
-        internal List<Ensayo_extended> ListaEnsayos = new List<Ensayo_extended>();
-    }
-}
-
-namespace ScreenDetectDALBELIO.Alsaria_filemanager
-{
-    /// <summary>
-    /// The file picker below SDK 33 (issue 11, with 004): shows nothing until then.
-    /// </summary>
-    public class FileManager2
-    {
-        public delegate void EventSelected(string _fileoDir);
-        public event EventSelected FireEventSelected;
-
-        public void Show(string parent_root, bool asDirs, string HeaderTitle)
-        {
-        }
     }
 }

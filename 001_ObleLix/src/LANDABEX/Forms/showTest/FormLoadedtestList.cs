@@ -145,6 +145,8 @@ namespace LANDABEX.Forms.showTest
             panel_botones.Children.Add(bSelect);
             panel_botones.Children.Add(bDelete);
             panel_botones.Children.Add(bShow);
+            panel_botones.Children.Add(bImportSelectedToDB);
+            panel_botones.Children.Add(bImportToDB);
             panel_botones.TranslationX = 10;
 
             // The buttons go in the last row of the base grid, not in the header and list grid
