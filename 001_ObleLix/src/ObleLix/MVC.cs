@@ -26,7 +26,7 @@ namespace ObleLix
         internal static ControladorOpenCLoseTest controladorOpenCLoseTest;
         // Null until the issue of its job (stored tests) creates it.
         internal static ControladorTCE controladorTCE;
-        internal static LANDABEX.dataBase.ControladorDB controladorDB;
+        internal static ControladorDB controladorDB;
         internal static ControladorMainSettings controladorMainSettings;
         internal static ControladorSettings controladorSettings;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
