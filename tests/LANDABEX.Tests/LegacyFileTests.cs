@@ -29,6 +29,7 @@ namespace LANDABEX.Tests
         public void Dispose()
         {
             host.Stop();
+            ObleLix.MVC.controladorDB?.Close();
             Environment.SetEnvironmentVariable("LANDABEX_HOST_STORAGE", null);
             CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
             System.Threading.Thread.Sleep(50);
@@ -94,6 +95,92 @@ namespace LANDABEX.Tests
             Assert.Contains("button: Import all", screen);
             Assert.DoesNotContain("Import all (disabled)", screen);
             Assert.DoesNotContain("button: Delete", screen);
+        }
+
+        /// <summary>The number the screen gives the first item whose line holds the text.</summary>
+        static string Num(string _screen, string _text)
+        {
+            var line = _screen.Split('\n').First(l => l.Contains(_text) && char.IsDigit(l[0]));
+            return line.Substring(0, line.IndexOf(' '));
+        }
+
+        /// <summary>Creates and leaves open the database "Legacy" (main menu, Databases).</summary>
+        void OpenNewDatabase()
+        {
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            host.Do("tap New database");
+            string screen = host.WaitFor("Database name:");
+            host.Do("type " + Num(screen, "entry:") + " Legacy");
+            host.Do("tap Ok");
+            host.WaitFor("button: Close database\n");
+            host.Do("tap home");
+            host.WaitFor("(MainForm)");
+        }
+
+        [Fact]
+        public void ImportSelectedAndAll_TheTestsAreListedInTheDatabase()
+        {
+            foreach (var f in Directory.GetFiles(CyreTo.UtilPath.DBPath)) File.Delete(f);
+            WriteTestFile(Path.Combine(storage, "tests.ebd"));
+            host.Start();
+            host.WaitFor("Execute test (disabled)");
+            OpenNewDatabase();
+            host.Do("tap Open test file");
+            host.WaitFor("tests.ebd");
+            host.Do("tap tests.ebd");
+            host.Do("tap Open (1)");
+            string screen = host.WaitFor("Tests: tests.ebd");
+
+            host.Do("pick " + Num(screen, "South"));
+            host.Do("tap Import selected");
+            host.WaitFor("Tests imported to database successfully!");
+            host.Do("answer Close");
+            Assert.Equal(new[] { "South" }, ObleLix.MVC.controladorDB.servicesTests.ObtenerTabla().Result.Select(t => t.NombreEstacion));
+            host.Do("tap Import all");
+            host.WaitFor("Tests imported to database successfully!");
+            host.Do("answer Close");
+
+            host.Do("tap home");
+            host.WaitFor("(MainForm)");
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            host.Do("tap Stored tests");
+            screen = host.WaitFor("(FormLoadedtestList)");
+            Assert.Equal(2, screen.Split('\n').Count(l => l.Contains("South --- L2")));
+            Assert.Contains("North --- L1", screen);
+            Assert.Contains("TIME -- C", screen);
+            var test = ObleLix.MVC.controladorDB.servicesTests.ObtenerTabla().Result.First(t => t.NombreEstacion == "North");
+            Assert.Equal((1, 0, 2), ((int)test.Operacion, (int)test.RecLength, (int)test.Debounce));
+        }
+
+        [Fact]
+        public void OpenDatabaseBelowSdk33_ThroughThePicker()
+        {
+            foreach (var f in Directory.GetFiles(CyreTo.UtilPath.DBPath)) File.Delete(f);
+            Environment.SetEnvironmentVariable("LANDABEX_HOST_SDK", "32");
+            try
+            {
+                host.Start();
+                host.WaitFor("Execute test (disabled)");
+                OpenNewDatabase();
+                host.Do("tap Databases");
+                host.WaitFor("(FormDBmanagement)");
+                host.Do("tap Close database");
+                host.WaitFor("button: Open database\n");
+
+                host.Do("tap Open database");
+                host.WaitFor("dialog: FilePickerDialog");
+                host.Do("tap Legacy.dbx");
+                host.Do("tap Ok (1)");
+
+                host.WaitFor("button: Close database\n");
+                Assert.Equal(Path.Combine(CyreTo.UtilPath.DBPath, "Legacy.dbx"), ObleLix.MVC.controladorDB.NombreBD);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LANDABEX_HOST_SDK", null);
+            }
         }
 
         [Fact]
