@@ -50,7 +50,7 @@ namespace LANDABEX.Controladores.Test
                 Sector = primera,
                 Ensayo = ensayo,
                 Text = $"{ensayo.NombreEstacion} / {ensayo.NombreCircuito}",
-                Detail = $"{ensayo.Fecha} {ensayo.Hora}  {ensayo.Modelo}  ({ultima - primera + 1 - PAGINAS_INFO} data pages)"
+                Detail = $"{ensayo.Fecha} {ensayo.Hora} {ensayo.Modelo} ({ultima - primera + 1 - PAGINAS_INFO} data pages)"
             };
         }
 
@@ -67,7 +67,7 @@ namespace LANDABEX.Controladores.Test
                 Sector = item.Sector,
                 Ensayo = ensayo,
                 Text = item.Text,
-                Detail = $"{ensayo.Fecha} {ensayo.Hora}  {ensayo.Modelo}  (loaded, {ensayo.DatosBin.Length} bytes)"
+                Detail = $"{ensayo.Fecha} {ensayo.Hora} {ensayo.Modelo} (loaded, {ensayo.DatosBin.Length} bytes)"
             };
         }
 

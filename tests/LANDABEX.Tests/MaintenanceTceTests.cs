@@ -1,0 +1,140 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using AndroidHost;
+using Instrument;
+using Seltetec.Componentes;
+using Xunit;
+
+namespace LANDABEX.Tests
+{
+    /// <summary>
+    /// The maintenance screen and the tests stored on the instrument (CYMEVIA-TCE), run on the
+    /// Android host stand-in against the instrument stand-in, as a user does them.
+    /// </summary>
+    [Collection(InstrumentCollection.NAME)]
+    public class MaintenanceTceTests : IDisposable
+    {
+        readonly Host host = new Host();
+        readonly InstrumentServer instrument = new InstrumentServer(new InstrumentOptions { StoredTests = 3 });
+
+        public MaintenanceTceTests(LoopbackFixture _fixture)
+        {
+            instrument.Start();
+        }
+
+        public void Dispose()
+        {
+            host.Stop();
+            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
+            instrument.Stop();
+            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
+            System.Threading.Thread.Sleep(50);
+            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+        }
+
+        string OpenMaintenance()
+        {
+            host.Start();
+            host.WaitFor("Execute test (disabled)");
+            host.Do("tap Maintenance");
+            return host.WaitFor("(FormMainFM)");
+        }
+
+        /// <summary>
+        /// Connects as the connection page's Connect does, then opens the TCE list from the
+        /// maintenance screen.
+        /// </summary>
+        string OpenTceList()
+        {
+            host.Start();
+            host.WaitFor("Execute test (disabled)");
+            var campo = typeof(ObleLix.MVC).GetField("controladorConexion", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            Assert.True(SpinWait.SpinUntil(() => campo.GetValue(null) != null, 5000));
+            var conexion = campo.GetValue(null);
+            var arranque = conexion.GetType().GetMethod("FuncionArranqueDevice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Assert.True((bool)Task.Run(() => arranque.Invoke(conexion, new object[] { "127.0.0.1" })).Result);
+            host.WaitFor("button: Execute test\n");
+            host.Do("tap Maintenance");
+            host.WaitFor("(FormMainFM)");
+            host.Do("tap Import Test from CYMEVIA-TCE");
+            return host.WaitFor("Station 3 / Circuit 3", 15000);
+        }
+
+        [Fact]
+        public void Maintenance_OpensWithItsButtons()
+        {
+            string screen = OpenMaintenance();
+
+            Assert.Contains("Maintenance.", screen);
+            Assert.Contains("button: Import\n", screen);
+            Assert.Contains("button: Share", screen);
+            Assert.Contains("button: Import database to local site", screen);
+            Assert.Contains("button: Import Test from CYMEVIA-TCE", screen);
+        }
+
+        [Fact]
+        public void TceList_ShowsTheInstrumentsStoredTests()
+        {
+            string screen = OpenTceList();
+
+            Assert.Contains("CYMEVIA-TCE stored tests.", screen);
+            Assert.Contains("row: Station 1 / Circuit 1 | 13/12/26 10:01 HVX-12 (2 data pages)", screen);
+            Assert.Contains("row: Station 2 / Circuit 2", screen);
+            Assert.Contains("button: Load (disabled)", screen);
+        }
+
+        [Fact]
+        public void TceLoad_ReceivesTheSelectedTest()
+        {
+            OpenTceList();
+
+            host.Do("pick Station 2");
+            host.Do("tap Load");
+
+            string screen = host.WaitFor("Test received sucessfully!", 10000);
+            Assert.Contains("row: Station 2 / Circuit 2 | 13/12/26 10:02 HVX-12 (loaded, 384 bytes)", host.WaitFor("loaded"));
+        }
+
+        [Fact]
+        public void TceDelete_TheTestIsGoneFromTheInstrument()
+        {
+            OpenTceList();
+
+            host.Do("pick Station 1");
+            host.Do("tap Delete");
+            host.WaitFor("Delete the selected test from the instrument?");
+            host.Do("answer Yes");
+
+            string screen = host.WaitFor("Test deleted.", 10000);
+            Assert.DoesNotContain("Station 1", screen);
+            Assert.Equal(new[] { "Station 2", "Station 3" }, instrument.StoredTestStations);
+        }
+
+        [Fact]
+        public void TceSettings_ShownAndChanged()
+        {
+            OpenTceList();
+
+            host.Do("tap CYMEVIA-TCE ON/OFF");
+            string screen = host.WaitFor("CYMEVIA-TCE Parameters.");
+            Assert.Contains("label: Encoder 2", screen);
+            Assert.Contains("entry: 2", screen);
+
+            host.Do("type " + Item(screen, "entry: 1\n", 2) + " 2.5");
+            host.Do("tap OK");
+            host.WaitFor("(FormTCEListOfTest)");
+
+            Assert.True(SpinWait.SpinUntil(() => instrument.TceConversionRatio == 2.5f, 3000));
+        }
+
+        /// <summary>The number of the nth item of the screen whose line is text.</summary>
+        static int Item(string _screen, string _text, int _nth)
+        {
+            int at = -1;
+            for (int i = 0; i < _nth; i++) at = _screen.IndexOf(_text, at + 1, StringComparison.Ordinal);
+            int start = _screen.LastIndexOf('\n', at) + 1;
+            return int.Parse(_screen.Substring(start, _screen.IndexOf(' ', start) - start));
+        }
+    }
+}
