@@ -68,6 +68,7 @@ namespace LANDABEX
             MVC.controladorOpenCLoseTest = new LANDABEX.Controladores.Test.ControladorOpenCLoseTest();
             MVC.controladorTCE = new LANDABEX.Controladores.Test.ControladorTCE();
             MVC.controladorDB = new LANDABEX.dataBase.ControladorDB();
+            MVC.controladorAppSettings = new LANDABEX.Controladores.Settings.ControladorAppSettings();
             MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
             MVC.controladorMainSettings = new ControladorMainSettings();
             MVC.controladorSettings = new ControladorSettings();
@@ -81,6 +82,7 @@ namespace LANDABEX
         public void Init()
         {
             MVC.controladorConexion.LoadConns();
+            MVC.controladorAppSettings.Load();
             StatusLANDABEX.UpdateDeviceName();
             mainForm.UpdateName();
             mainForm.EnableButtons(false);

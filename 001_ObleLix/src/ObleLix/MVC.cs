@@ -1,7 +1,10 @@
 using ObleLix.Controladores;
 using LANDABEX.Controladores;
 using LANDABEX.Controladores.MainForm;
+using LANDABEX.Controladores.DB;
+using LANDABEX.Controladores.Settings;
 using LANDABEX.Controladores.Test;
+using LANDABEX.dataBase;
 
 namespace ObleLix
 {
@@ -21,7 +24,7 @@ namespace ObleLix
         internal static ControladorExecuteTest controladorExecuteTest;
         internal static ControladorRecepcionTest controladorRecepcionTest;
         internal static ControladorOpenCLoseTest controladorOpenCLoseTest;
-        // Null until the issues of these jobs (stored tests, databases) create them.
+        // Null until the issue of its job (stored tests) creates it.
         internal static ControladorTCE controladorTCE;
         internal static LANDABEX.dataBase.ControladorDB controladorDB;
         internal static ControladorMainSettings controladorMainSettings;
@@ -30,6 +33,7 @@ namespace ObleLix
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
         internal static ControladorBase controladorFileManager;
-        internal static LANDABEX.Controladores.DB.ControladorDBManagement controladorDBManagement;
+        internal static ControladorDBManagement controladorDBManagement;
+        internal static ControladorAppSettings controladorAppSettings;
     }
 }

@@ -13,7 +13,7 @@ namespace LANDABEX.classes.IOChannel
     /// 1 resistance), the buffers received from the instrument (TestResults) and, once decoded,
     /// its viewer. Model is the instrument model the test was made on (500, 600 or 700).
     /// </summary>
-    public class Ensayo_extended
+    public partial class Ensayo_extended
     {
         public ushort Model { get; set; }
 
