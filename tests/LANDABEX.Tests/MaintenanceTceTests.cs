@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using CyreTo;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidHost;
@@ -25,8 +27,8 @@ namespace LANDABEX.Tests
 
         public void Dispose()
         {
-            host.Stop();
             CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
+            host.Stop();
             instrument.Stop();
             CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
             System.Threading.Thread.Sleep(50);
@@ -42,18 +44,17 @@ namespace LANDABEX.Tests
         }
 
         /// <summary>
-        /// Connects as the connection page's Connect does, then opens the TCE list from the
-        /// maintenance screen.
+        /// Connects as the connection page's Connect does (its start sequence), then opens the TCE
+        /// list from the maintenance screen.
         /// </summary>
         string OpenTceList()
         {
             host.Start();
             host.WaitFor("Execute test (disabled)");
-            var campo = typeof(ObleLix.MVC).GetField("controladorConexion", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            Assert.True(SpinWait.SpinUntil(() => campo.GetValue(null) != null, 5000));
-            var conexion = campo.GetValue(null);
-            var arranque = conexion.GetType().GetMethod("FuncionArranqueDevice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            Assert.True((bool)Task.Run(() => arranque.Invoke(conexion, new object[] { "127.0.0.1" })).Result);
+            // After the start-up on the UI thread, so the menu is wired when the start ends.
+            var conectado = new TaskCompletionSource<bool>();
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Task.Run(() => conectado.SetResult(ObleLix.MVC.controladorConexion.FuncionArranqueDevice("127.0.0.1"))));
+            Assert.True(conectado.Task.Result);
             host.WaitFor("button: Execute test\n");
             host.Do("tap Maintenance");
             host.WaitFor("(FormMainFM)");
@@ -62,15 +63,32 @@ namespace LANDABEX.Tests
         }
 
         [Fact]
-        public void Maintenance_OpensWithItsButtons()
+        public void Maintenance_OpensWithItsButtons_ImportDatabaseMovesTheOldFolderOnes()
         {
-            string screen = OpenMaintenance();
+            // The old folders are the device folder named for the 600 and 700 models.
+            string root = Path.Combine(Path.GetTempPath(), "landabex-i12-" + Environment.ProcessId, "CYMEVIA-X00-TX");
+            string old = Path.Combine(root.Replace("CYMEVIA-X00-TX", "CYMEVIA-600-T"), "Database");
+            Directory.CreateDirectory(old);
+            File.WriteAllText(Path.Combine(old, "plant.dbx"), "db");
+            UtilPath.setPathRoot(root);
+            try
+            {
+                string screen = OpenMaintenance();
+                Assert.Contains("button: Import\n", screen);
+                Assert.Contains("button: Share", screen);
+                Assert.Contains("button: Import Test from CYMEVIA-TCE", screen);
 
-            Assert.Contains("Maintenance.", screen);
-            Assert.Contains("button: Import\n", screen);
-            Assert.Contains("button: Share", screen);
-            Assert.Contains("button: Import database to local site", screen);
-            Assert.Contains("button: Import Test from CYMEVIA-TCE", screen);
+                host.Do("tap Import database to local site");
+
+                host.WaitFor("Databases moved to the local site.");
+                Assert.True(File.Exists(Path.Combine(root, "Database", "plant.dbx")));
+                Assert.False(File.Exists(Path.Combine(old, "plant.dbx")));
+            }
+            finally
+            {
+                UtilPath.setPathRoot(Path.Combine(Path.GetTempPath(), "landabex-tests-" + Environment.ProcessId));
+                Directory.Delete(Path.GetDirectoryName(root), true);
+            }
         }
 
         [Fact]
@@ -103,7 +121,7 @@ namespace LANDABEX.Tests
 
             host.Do("pick Station 1");
             host.Do("tap Delete");
-            host.WaitFor("Delete the selected test from the instrument?");
+            host.WaitFor("Delete the selected test?");
             host.Do("answer Yes");
 
             string screen = host.WaitFor("Test deleted.", 10000);

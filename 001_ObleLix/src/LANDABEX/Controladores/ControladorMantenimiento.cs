@@ -9,8 +9,9 @@ namespace LANDABEX.Controladores
 {
     /// <summary>
     /// "Maintenance" on the main menu: the maintenance screen FormMainFM. Its TCE button loads the
-    /// instrument's stored tests and shows their list. Import and Share have no code behind them
-    /// and stay without a handler.
+    /// instrument's stored tests and shows their list; "import database to local site" moves the
+    /// databases of the old device folders into the database folder, as opening a database does.
+    /// Import and Share have no code behind them and stay without a handler.
     /// </summary>
     class ControladorMantenimiento : ControladorBase
     {
@@ -33,6 +34,16 @@ namespace LANDABEX.Controladores
             form = new FormMainFM();
             form.FireFormClosed += () => { form = null; };
             form.bTCETest.Clicked += BTCETest_Clicked;
+            form.bImportDBtoLocalSite.Clicked += BImportDBtoLocalSite_Clicked;
+        }
+
+        private async void BImportDBtoLocalSite_Clicked(object sender, EventArgs e)
+        {
+            Error error = MVC.controladorDBManagement.CopiarDBfromDeviceDirectories();
+            if (error.HasError)
+                await ToastDlg.Show(error.getError(), true);
+            else
+                await ToastDlg.Show("Databases moved to the local site.");
         }
 
         /// <summary>

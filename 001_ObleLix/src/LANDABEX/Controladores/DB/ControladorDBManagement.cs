@@ -137,7 +137,7 @@ namespace LANDABEX.Controladores.DB
             CheckButtonImportEnabled();
         }
 
-        private Error CopiarDBfromDeviceDirectories()
+        internal Error CopiarDBfromDeviceDirectories()
         {
             Error e = new Error();
             try
