@@ -28,6 +28,9 @@ namespace AndroidHost
             if (started) throw new InvalidOperationException("the host is already started");
             started = true;
             HostSettings.Load();
+            // The app parks many pool threads in endless polling loops; a device's runtime still finds a
+            // thread at once for socket completions (the pipe's connect waits 1.2 s for one).
+            ThreadPool.SetMinThreads(Math.Max(64, Environment.ProcessorCount), Math.Max(64, Environment.ProcessorCount));
             HostScreen.Reset();
             ActivityManager.Reset();
             SystemServices.Reset();

@@ -25,6 +25,8 @@ namespace Instrument
         /// <summary>Starts with the lock in force (the lock Id stays as given).</summary>
         public bool StartLocked = false;
         public uint LockId = 0;
+        /// <summary>Folder served as the USB stick in the instrument's port; null: no stick.</summary>
+        public string UsbFolder = null;
         /// <summary>Receives one line per frame in and out; null for silence.</summary>
         public Action<string> Log = null;
 

@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace Instrument
 {
-    public class InstrumentServer
+    public partial class InstrumentServer
     {
         public const int DISCOVERY_PORT = 6501;
         public const int COMMAND_PORT = 1661;
@@ -187,6 +187,7 @@ namespace Instrument
                 while (running && (n = s.Receive(buffer)) > 0)
                 {
                     Log("1662 <- " + n + " bytes");
+                    if (UsbPipeReceived(s, buffer, n)) continue;
                     s.Send(new byte[] { 0xFF });
                 }
             }
@@ -280,6 +281,7 @@ namespace Instrument
                         // The code is 2 decimal digits (2 hex digits for the commands that wait for an answer;
                         // both forms agree for 4, 5 and 7).
                         if (frame.Length < 3 || !int.TryParse(frame.Substring(1, 2), out int code)) return;
+                        if (HandleUsb(session, code, frame)) break;
                         HandleIOControl(session, code);
                         break;
                     }

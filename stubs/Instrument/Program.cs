@@ -1,5 +1,5 @@
 // Stand-in for the breaker analyzer instrument: console entry point.
-// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet]
+// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet]
 using System;
 using System.Globalization;
 using System.Threading;
@@ -19,9 +19,10 @@ namespace Instrument
                     case "--model": options.Model = (byte)(args[++i].StartsWith("6") ? 6 : 7); break;
                     case "--firmware": options.FirmwareVersion = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--locked": options.StartLocked = true; break;
+                    case "--usb": options.UsbFolder = args[++i]; break;
                     case "--quiet": options.Log = null; break;
                     default:
-                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet]");
+                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet]");
                         return 2;
                 }
             }

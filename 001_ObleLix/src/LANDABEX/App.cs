@@ -57,6 +57,7 @@ namespace LANDABEX
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
             MVC.controladorBattery = new ControladorBattery();
+            MVC.controladorFileManager = new ControladorFileManager();
 
             MVC.controladorMain.SetItemsEvents();
         }

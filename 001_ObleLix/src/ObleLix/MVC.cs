@@ -16,11 +16,11 @@ namespace ObleLix
         internal static ControladorTargetXML controladortargetXML;
         internal static ControladorOpenTest controladorOpentest;
         internal static ControladorBattery controladorBattery;
+        internal static ControladorFileManager controladorFileManager;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
         internal static ControladorBase controladorMainSettings;
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
-        internal static ControladorBase controladorFileManager;
         internal static ControladorBase controladorDBManagement;
     }
 }

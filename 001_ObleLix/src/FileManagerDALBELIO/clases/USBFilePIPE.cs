@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using DALBELIO.clases;
 using CyreTo;
+using Command = CyreTo.Command;
 using ObleLix.clases.Conexiones;
 
 

@@ -1,4 +1,4 @@
-using Seltetec.Componentes.CYMEVIA700Core;
+using static Seltetec.Componentes.CYMEVIA700Core;
 using CoreNETStandard.Targets;
 using CyreTo;
 using System;
@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Device = Xamarin.Forms.Device;
 
 namespace FileManagerDALBELIO.clases
 {
@@ -104,16 +105,16 @@ namespace FileManagerDALBELIO.clases
         /// <returns></returns>
         public bool start()
         {
-            // Enabled must be true before OpenComm so that it opens the port. Only an exception
-            // from opening turns the result false, and by then the loops started by cmds.Start are
-            // already running.
+            // Enabled must be true before OpenComm so that it opens the port. A port that does not
+            // open (or throws) turns the result false, and by then the loops started by cmds.Start
+            // are already running.
             statusConexion.Enabled = true;
 
             cmds.Start();
 
             try
             {
-                cmds.OpenComm(statusConexion.Enabled);
+                statusConexion.Enabled = cmds.OpenComm(statusConexion.Enabled);
             }
             catch
             {
@@ -207,6 +208,8 @@ namespace FileManagerDALBELIO.clases
             // Resets the transfer counters before a new file is requested.
             cmds.contador = 0;
             cmds.contadorSize = 0;
+            // A current-directory request leaves its own mode set: the size reply must be read as file content.
+            Cmds.setModeWork(GestorCommandosDeConexion.MODE_WORK_SENDCONTENT_FILE);
 
             CyreTo.LibDevice.SELLEZO_SendIOControl((byte)CTES_Communication.SELLEZO_FILENAME_TO_SEND, _file);
         }
@@ -564,10 +567,12 @@ namespace FileManagerDALBELIO.clases
                 if (!fallo)
                 {
                     // Buffer mode is switched on before the request so the answering bytes are
-                    // stored raw instead of being parsed as commands.
-                    modoBufferFile = true;
+                    // stored raw instead of being parsed as commands. An empty file has no bytes to
+                    // wait for: the request then closes the transfer and the empty content is handed over.
+                    modoBufferFile = _sizeBufferFile > 0;
                     //Solicitamos el primer byte, el resto lo esperamos del envío de datos tal cual.
                     CyreTo.LibDevice.SELLEZO_SendIOControl((byte)CTES_Communication.SELLEZO_SEND_CONTENT_FILE);
+                    if (!modoBufferFile) this.filemanager.setfileContent(bufferFile);
                 }
             }
         }
