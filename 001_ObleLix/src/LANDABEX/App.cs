@@ -49,14 +49,29 @@ namespace LANDABEX
             UtilPath.crear_arbol_directorios(false);
             // The first read of CYMEVIADevice creates the one device object.
             CYMEVIA700Device device = CYMEVIA700Core.CYMEVIADevice;
+            // The user's settings saved by the settings pages (the first start writes the defaults).
+            device.settings.Init();
+            device.settings.Load();
 
             MVC.controladorMain = new ControladorPrincipal();
             MVC.controladorMain.setFormControl(mainForm);
             MVC.controladorConexion = new ControladorConexion();
+            MVC.controladorMantenimiento = new ControladorMantenimiento();
+            MVC.controladorManagementTestTCE = new LANDABEX.Controladores.Test.ControladorManagementTestTCE();
             MVC.controladorAlarm = new ControladorAlarm();
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
             MVC.controladorBattery = new ControladorBattery();
+            MVC.controladorSelectTest = new LANDABEX.Controladores.Test.ControladorSelectTest();
+            MVC.controladorExecuteTest = new LANDABEX.Controladores.Test.ControladorExecuteTest();
+            MVC.controladorRecepcionTest = new LANDABEX.Controladores.Test.ControladorRecepcionTest();
+            MVC.controladorOpenCLoseTest = new LANDABEX.Controladores.Test.ControladorOpenCLoseTest();
+            MVC.controladorTCE = new LANDABEX.Controladores.Test.ControladorTCE();
+            MVC.controladorDB = new LANDABEX.dataBase.ControladorDB();
+            MVC.controladorAppSettings = new LANDABEX.Controladores.Settings.ControladorAppSettings();
+            MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
+            MVC.controladorMainSettings = new ControladorMainSettings();
+            MVC.controladorSettings = new ControladorSettings();
             MVC.controladorFileManager = new ControladorFileManager();
 
             MVC.controladorMain.SetItemsEvents();
@@ -68,6 +83,7 @@ namespace LANDABEX
         public void Init()
         {
             MVC.controladorConexion.LoadConns();
+            MVC.controladorAppSettings.Load();
             StatusLANDABEX.UpdateDeviceName();
             mainForm.UpdateName();
             mainForm.EnableButtons(false);
