@@ -72,6 +72,7 @@ namespace LANDABEX
             MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
             MVC.controladorMainSettings = new ControladorMainSettings();
             MVC.controladorSettings = new ControladorSettings();
+            MVC.controladorFileManager = new ControladorFileManager();
 
             MVC.controladorMain.SetItemsEvents();
         }

@@ -21,6 +21,7 @@ namespace ObleLix
         internal static ControladorTargetXML controladortargetXML;
         internal static ControladorOpenTest controladorOpentest;
         internal static ControladorBattery controladorBattery;
+        internal static ControladorFileManager controladorFileManager;
         internal static ControladorExecuteTest controladorExecuteTest;
         internal static ControladorRecepcionTest controladorRecepcionTest;
         internal static ControladorOpenCLoseTest controladorOpenCLoseTest;
@@ -32,7 +33,6 @@ namespace ObleLix
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
-        internal static ControladorBase controladorFileManager;
         internal static ControladorDBManagement controladorDBManagement;
         internal static ControladorAppSettings controladorAppSettings;
     }
