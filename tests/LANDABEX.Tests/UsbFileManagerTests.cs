@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using AndroidHost;
 using CyreTo;
 using Instrument;
-using Seltetec.Componentes;
 using Xunit;
 
 namespace LANDABEX.Tests
@@ -19,7 +18,7 @@ namespace LANDABEX.Tests
     public class UsbFileManagerTests : IDisposable
     {
         readonly Host host = new Host();
-        readonly InstrumentServer instrument;
+        InstrumentServer instrument;
         readonly string stick = Path.Combine(Path.GetTempPath(), "landabex-usb-" + Guid.NewGuid().ToString("N"));
         readonly byte[] contenido = Enumerable.Range(0, 2500).Select(i => (byte)('a' + i % 26)).ToArray();
 
@@ -29,53 +28,27 @@ namespace LANDABEX.Tests
             File.WriteAllText(Path.Combine(stick, "SUB", "IN.TXT"), "inside");
             File.WriteAllBytes(Path.Combine(stick, "B.TXT"), contenido);
             File.WriteAllBytes(Path.Combine(stick, "EMPTY.TXT"), new byte[0]);
-            instrument = new InstrumentServer(new InstrumentOptions { UsbFolder = stick });
-            instrument.Start();
         }
 
         public void Dispose()
         {
             // Leaving the screen ends its USB session, as a user going home does.
             host.Do("tap home");
-            host.Stop();
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            instrument.Stop();
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
-            System.Threading.Thread.Sleep(50);
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+            ConnectionTests.Stop(host, instrument);
             try { Directory.Delete(stick, true); } catch (IOException) { }
         }
 
-        /// <summary>Starts the app, connects it to the instrument and opens the USB file manager at the stick's root.</summary>
-        string OpenFileManager()
-        {
-            StartConnected();
-            return OpenAgain();
-        }
-
+        /// <summary>Starts the app connected to the instrument (its stick is the folder) on the main menu.</summary>
         void StartConnected()
         {
-            host.Start();
-            host.WaitFor("Execute test (disabled)");
-            Connect();
-            host.WaitFor("button: USB file manager\n", 20000);
+            instrument = ConnectionTests.StartConnected(host, new InstrumentOptions { UsbFolder = stick });
         }
 
-        string OpenAgain()
+        /// <summary>Opens the USB file manager from the main menu and waits for the stick's root.</summary>
+        string OpenFileManager()
         {
             host.Do("tap USB file manager");
-            return host.WaitFor("USB: /", 10000);
-        }
-
-        void Connect()
-        {
-            // TODO: through the connection page once the connect job lands.
-            var mvc = typeof(LANDABEX.App).Assembly.GetType("ObleLix.MVC");
-            var f = mvc.GetField("controladorConexion", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            object conexion = null;
-            for (int i = 0; i < 100 && (conexion = f.GetValue(null)) == null; i++) System.Threading.Thread.Sleep(50);
-            var m = conexion.GetType().GetMethod("FuncionArranqueDevice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            Assert.True((bool)m.Invoke(conexion, new object[] { "127.0.0.1" }));
+            return host.WaitFor("label: USB: /\n", 10000);
         }
 
         /// <summary>Waits until the text has left the screen.</summary>
@@ -101,6 +74,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void Browse_ListsFoldersThenFilesWithSizes()
         {
+            StartConnected();
             OpenFileManager();
 
             string screen = host.WaitFor("row: SUB | <DIR>");
@@ -112,6 +86,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void EnterAndLeaveFolder_ShowsItsPathAndEntries()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: SUB | <DIR>");
 
@@ -128,6 +103,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void ReadFile_ArrivesWholeIsShownAndKept()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
@@ -143,6 +119,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void ReadEmptyFile_EndsAndTheNextReadStillWorks()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: EMPTY.TXT");
 
@@ -163,6 +140,7 @@ namespace LANDABEX.Tests
         public void ExportFile_IsCopiedToTheStick()
         {
             byte[] datos = Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray();
+            StartConnected();
             OpenFileManager();
             File.WriteAllBytes(Path.Combine(UtilPath.FileManagerPath, "C.BIN"), datos);
             host.WaitFor("row: B.TXT");
@@ -178,6 +156,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void CreateFolder_AppearsInTheListing()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
@@ -193,6 +172,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void Delete_RemovesAFileAndShowsTheInstrumentsRefusal()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
@@ -214,8 +194,8 @@ namespace LANDABEX.Tests
         [Fact]
         public void NoStick_ShowsTheMessageUntilOneIsPluggedIn()
         {
-            instrument.SetUsbPlugged(false);
             StartConnected();
+            instrument.SetUsbPlugged(false);
 
             host.Do("tap USB file manager");
             Assert.DoesNotContain("row:", host.WaitFor("No USB stick in the instrument."));
@@ -229,12 +209,13 @@ namespace LANDABEX.Tests
         [Fact]
         public void SecondVisit_AfterClosingTheScreen_ListsAgain()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
             host.Do("tap Close");
             host.WaitFor("(MainForm)");
 
-            OpenAgain();
+            OpenFileManager();
             host.WaitFor("row: B.TXT");
         }
     }
