@@ -32,8 +32,9 @@ namespace LANDABEX.Tests
 
         public void Dispose()
         {
-            // Leaving the screen ends its USB session, as a user going home does.
-            host.Do("tap home");
+            // Leaving the screen ends its USB session, as a user closing it does.
+            if (!host.Screen().Contains("(FormUSBFileManager)")) host.Do("tap home");
+            host.Do("tap Close");
             ConnectionTests.Stop(host, instrument);
             try { Directory.Delete(stick, true); } catch (IOException) { }
         }
