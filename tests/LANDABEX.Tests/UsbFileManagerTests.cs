@@ -64,6 +64,13 @@ namespace LANDABEX.Tests
             throw new TimeoutException(text + " still shown:\n" + host.Screen());
         }
 
+        /// <summary>Taps the screen's button once it is enabled (after each listing the path is asked for first).</summary>
+        void Tap(string button)
+        {
+            host.WaitFor("button: " + button + "\n");
+            host.Do("tap " + button);
+        }
+
         /// <summary>Picks the listing row that starts with the name.</summary>
         void Pick(string name)
         {
@@ -92,11 +99,11 @@ namespace LANDABEX.Tests
             host.WaitFor("row: SUB | <DIR>");
 
             Pick("SUB");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("label: USB: /SUB");
             Assert.DoesNotContain("row: B.TXT", host.WaitFor("row: IN.TXT | 6 bytes."));
 
-            host.Do("tap Up");
+            Tap("Up");
             host.WaitFor("row: B.TXT");
             Assert.Contains("label: USB: /\n", host.WaitFor("label: USB: /\n"));
         }
@@ -109,7 +116,7 @@ namespace LANDABEX.Tests
             host.WaitFor("row: B.TXT");
 
             Pick("B.TXT");
-            host.Do("tap Open");
+            Tap("Open");
 
             Assert.Contains("abcdefghijklmnopqrstuvwxyzabcdef", host.WaitFor("File viewer"));
             host.Do("tap Ok");
@@ -125,13 +132,13 @@ namespace LANDABEX.Tests
             host.WaitFor("row: EMPTY.TXT");
 
             Pick("EMPTY.TXT");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("File viewer");
             host.Do("tap Ok");
             host.WaitFor("EMPTY.TXT: 0 bytes read.");
 
             Pick("B.TXT");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("File viewer");
             host.Do("tap Ok");
             host.WaitFor("B.TXT: 2500 bytes read.");
@@ -146,7 +153,7 @@ namespace LANDABEX.Tests
             File.WriteAllBytes(Path.Combine(UtilPath.FileManagerPath, "C.BIN"), datos);
             host.WaitFor("row: B.TXT");
 
-            host.Do("tap Export");
+            Tap("Export");
             host.WaitFor("Export to the USB stick");
             host.Do("answer C.BIN");
 
@@ -161,7 +168,7 @@ namespace LANDABEX.Tests
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
-            host.Do("tap New folder");
+            Tap("New folder");
             Match entry = Regex.Match(host.WaitFor("Enter new directory name"), @"^(\d+) entry:", RegexOptions.Multiline);
             host.Do("type " + entry.Groups[1].Value + " NEW");
             host.Do("tap Ok");
@@ -178,13 +185,13 @@ namespace LANDABEX.Tests
             host.WaitFor("row: B.TXT");
 
             Pick("SUB");
-            host.Do("tap Delete");
+            Tap("Delete");
             host.WaitFor("Delete SUB from the USB stick?");
             host.Do("answer Yes");
             host.WaitFor("Directory not empty");
 
             Pick("B.TXT");
-            host.Do("tap Delete");
+            Tap("Delete");
             host.WaitFor("Delete B.TXT from the USB stick?");
             host.Do("answer Yes");
 

@@ -92,6 +92,11 @@ namespace FileManagerDALBELIO.Forms
         /// </summary>
         internal USBFileInfo Seleccionado { get { return lista.SelectedItem as USBFileInfo; } }
 
+        private void Botones(bool _enabled)
+        {
+            bOpen.IsEnabled = bUp.IsEnabled = bNewFolder.IsEnabled = bDelete.IsEnabled = bExport.IsEnabled = _enabled;
+        }
+
         internal void setMensaje(string _text)
         {
             lMensaje.Text = _text;
@@ -145,6 +150,8 @@ namespace FileManagerDALBELIO.Forms
                 List<USBFileInfo> entradas = new List<USBFileInfo>(FilesManager.Directories);
                 entradas.AddRange(FilesManager.Files);
                 lista.ItemsSource = entradas;
+                // Its answer and a file's share one record type (02): nothing else is asked until the path is in.
+                Botones(false);
                 usb.EnviarPeticionDirectorioActual();
             });
         }
@@ -171,6 +178,7 @@ namespace FileManagerDALBELIO.Forms
             {
                 datosExport = null;
                 ProcessFinished(false);
+                Botones(usbVisible != false);
                 // Without a stick every request fails: the "no stick" message stays.
                 if (usbVisible != false)
                     setMensaje(_serror);
@@ -188,7 +196,7 @@ namespace FileManagerDALBELIO.Forms
                 usbVisible = _visibleUSB;
                 lista.IsVisible = _visibleUSB;
                 lPath.IsVisible = _visibleUSB;
-                bOpen.IsEnabled = bUp.IsEnabled = bNewFolder.IsEnabled = bDelete.IsEnabled = bExport.IsEnabled = _visibleUSB;
+                Botones(_visibleUSB);
                 if (!_visibleUSB)
                 {
                     lista.ItemsSource = null;
@@ -231,6 +239,7 @@ namespace FileManagerDALBELIO.Forms
             Device.BeginInvokeOnMainThread(() =>
             {
                 lPath.Text = "USB: " + _path;
+                Botones(usbVisible != false);
             });
         }
 
