@@ -188,6 +188,7 @@ namespace Instrument
                 while (running && (n = s.Receive(buffer)) > 0)
                 {
                     Log("1662 <- " + n + " bytes");
+                    NetworkPipeData(buffer, n);
                     s.Send(new byte[] { 0xFF });
                 }
             }
@@ -281,6 +282,7 @@ namespace Instrument
                         // The code is 2 decimal digits (2 hex digits for the commands that wait for an answer;
                         // both forms agree for 4, 5 and 7).
                         if (frame.Length < 3 || !int.TryParse(frame.Substring(1, 2), out int code)) return;
+                        if (HandleNetworkIOControl(code, frame)) break;
                         HandleIOControl(session, code);
                         break;
                     }

@@ -110,8 +110,8 @@ namespace ObleLix.Controladores
                 string password = settingConnectionPage.Password.getValue();
                 foreach (char c in password)
                 {
-                    // Each char is written as its hex code. For example, "ab" becomes "6162".
-                    password8bits += string.Format("{0:X}", System.Convert.ToByte(c));
+                    // Each char is written as its hex code in two digits. For example, "ab" becomes "6162".
+                    password8bits += string.Format("{0:X2}", System.Convert.ToByte(c));
                 }
                 datos += password8bits + SEPARATOR;                
                 datos += settingConnectionPage.selectorSecurity.getValue().ToString() + SEPARATOR;
@@ -126,11 +126,10 @@ namespace ObleLix.Controladores
         internal bool isValidConfiguracion()
         {
             bool retValue = false;
-            retValue = settingConnectionPage.isDhcpSelected ? true : (settingConnectionPage.IPAddress.IsValidValue ||
-                                                                                settingConnectionPage.IPAddress.IsValidValue ||
-                                                                                settingConnectionPage.IPAddress.IsValidValue ||
-                                                                                settingConnectionPage.IPAddress.IsValidValue ||
-                                                                                settingConnectionPage.IPAddress.IsValidValue);
+            retValue = settingConnectionPage.isDhcpSelected ? true : (settingConnectionPage.IPAddress.IsValidValue &&
+                                                                                settingConnectionPage.NetMask.IsValidValue &&
+                                                                                settingConnectionPage.Gateway.IsValidValue &&
+                                                                                settingConnectionPage.DNS.IsValidValue);
             return retValue;
         }
 
@@ -152,11 +151,11 @@ namespace ObleLix.Controladores
                 }
 
                 // Wi-Fi fields are applied only when at least 8 fields arrive and the Wi-Fi
-                // adapter is selected. The password is set exactly as received.
+                // adapter is selected. The password arrives in hex, as it is sent.
                 if (datos.Length >= 8 && IsWifiSelected)
                 {
                     settingConnectionPage.SSID2connect.setValue(datos[(int)EconfigDatosTCP.SSID2CONNECT]);
-                    settingConnectionPage.Password.setValue(datos[(int)EconfigDatosTCP.PASSWORD]);
+                    settingConnectionPage.Password.setValue(getStringFromHex(datos[(int)EconfigDatosTCP.PASSWORD]));
                     settingConnectionPage.selectorSecurity.setValue(System.Convert.ToInt32(datos[(int)EconfigDatosTCP.SECURITY]));
                 }
 

@@ -61,6 +61,7 @@ namespace LANDABEX.classes.Conexiones
 
             while (IsStarted)
             {
+                ProcesarTexto();
                 if (!modoBufferFile)
                 {
                     ExtraerTramas();
