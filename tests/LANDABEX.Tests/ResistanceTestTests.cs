@@ -1,9 +1,7 @@
 using System;
-using System.Reflection;
 using System.Threading;
 using AndroidHost;
 using Instrument;
-using Seltetec.Componentes;
 using Xunit;
 
 namespace LANDABEX.Tests
@@ -25,26 +23,13 @@ namespace LANDABEX.Tests
 
         public void Dispose()
         {
-            host.Stop();
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            instrument?.Stop();
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
-            Thread.Sleep(50);
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+            ConnectionTests.Stop(host, instrument);
         }
 
-        /// <summary>The app started and connected to an instrument with these options; returns the main menu.</summary>
-        string StartConnected(InstrumentOptions _options)
+        /// <summary>The app connected, through its connection page, to an instrument with these options.</summary>
+        void StartConnected(InstrumentOptions _options)
         {
-            instrument = new InstrumentServer(_options);
-            instrument.Start();
-            host.Start();
-            host.WaitFor("Execute test (disabled)");
-            Thread.Sleep(1500);
-            var mvc = typeof(LANDABEX.App).Assembly.GetType("ObleLix.MVC");
-            var conexion = mvc.GetField("controladorConexion", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            Assert.True((bool)conexion.GetType().GetMethod("FuncionArranqueDevice", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(conexion, new object[] { "127.0.0.1" }));
-            return host.WaitFor("button: Execute test\n");
+            instrument = ConnectionTests.StartConnected(host, _options);
         }
 
         string OpenResistancePage(InstrumentOptions _options)
