@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AndroidHost;
+using Instrument;
 using CyreTo;
 using DBManager.classes.Modelos;
 using LANDABEX.classes.IOChannel;
@@ -21,8 +22,15 @@ namespace LANDABEX.Tests
     public class DatabaseTests : IDisposable
     {
         readonly Host host = new Host();
+        InstrumentServer instrument;
 
         public DatabaseTests(LoopbackFixture _fixture)
+        {
+            Clean();
+        }
+
+        /// <summary>No database files, and none to reopen at the next start.</summary>
+        static void Clean()
         {
             foreach (var f in Directory.GetFiles(UtilPath.DBPath)) File.Delete(f);
             File.Delete(Path.Combine(UtilPath.SettingsPath, DeviceSettings.FILE));
@@ -31,7 +39,13 @@ namespace LANDABEX.Tests
         public void Dispose()
         {
             host.Stop();
+            if (instrument != null)
+            {
+                CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
+                instrument.Stop();
+            }
             MVC.controladorDB?.Close();
+            Clean();
             CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
             System.Threading.Thread.Sleep(50);
             CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
@@ -52,6 +66,19 @@ namespace LANDABEX.Tests
             host.WaitFor("Execute test (disabled)");
             host.Do("tap Databases");
             return host.WaitFor("(FormDBmanagement)");
+        }
+
+        /// <summary>The app connected to the instrument stand-in by its own start-up routine (the
+        /// connection page's job, issue 5), on its main menu.</summary>
+        void StartConnected()
+        {
+            instrument = new InstrumentServer(new InstrumentOptions());
+            instrument.Start();
+            host.Start();
+            host.WaitFor("Execute test (disabled)");
+            System.Threading.Thread.Sleep(1500);
+            Assert.True(MVC.controladorConexion.FuncionArranqueDevice("127.0.0.1"));
+            host.WaitFor("button: Execute test\n");
         }
 
         void Create(string name)
@@ -200,6 +227,55 @@ namespace LANDABEX.Tests
             Assert.Equal(51, test.BufferResultVariables.Length);
             Assert.Equal("85.0\u0018\u0019", test.Rcnt1);
             Assert.Equal(1.05f, BitConverter.ToSingle(test.CalibrationValuesBytes, Test.POS_CAL_VREF * 4));
+        }
+
+        [Fact]
+        public void SaveAfterResistanceRun_WithNoDatabaseOpen_OpensOneFirst()
+        {
+            var made = new LANDABEX.dataBase.ControladorDB();
+            made.CreateDBFilename(DBFile("Sub1"));
+            made.Close();
+            StartConnected();
+            host.Do("tap Execute test");
+            host.WaitFor("RESISTANCE TEST");
+            host.Do("tap RESISTANCE TEST");
+            host.WaitFor("R1: ---");
+            host.Do("tap play48");
+            host.WaitFor("toast: Test completed!");
+
+            host.Do("tap menu24.png");
+            host.Do("tap save2");
+            host.WaitFor("There is no Database open.");
+            host.Do("answer Yes");
+            string screen = host.WaitFor("popup: Select database");
+            host.Do("pick " + Num(screen, "row: Sub1.dbx"));
+            host.Do("tap OK");
+            host.WaitFor("toast: Test saved!.");
+
+            var test = MVC.controladorDB.servicesTests.ObtenerTabla().Result.Single();
+            Assert.Equal((byte)1, test.TypeTest);
+            Assert.Equal("85.0\u0018\u0019", test.Rcnt1);
+            Assert.Equal(51, test.BufferResultVariables.Length);
+        }
+
+        [Fact]
+        public void LoadStoredResistanceTest_IntoItsRunPageAndTheTestSettings()
+        {
+            StartConnected();
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            Create("Sub1");
+            host.WaitFor("button: Close database\n");
+            Assert.True(MVC.controladorDB.SaveTest_V2_async(ResistanceRun(), true).Result.IsOk);
+            host.Do("tap Stored tests");
+            string screen = host.WaitFor("(FormLoadedtestList)");
+
+            host.Do("pick " + Num(screen, "row: "));
+            host.Do("tap Load");
+
+            host.WaitFor("RESISTANCE Test.  (FormResistanceTestRun)");
+            host.WaitFor("R1: 85.0");
+            Assert.Equal("North", CYMEVIA700Core.Device.settings.testSettings.NombreEstacion);
         }
 
         [Fact]

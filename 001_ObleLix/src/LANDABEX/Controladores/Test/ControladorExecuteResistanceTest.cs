@@ -67,7 +67,7 @@ namespace LANDABEX.Controladores.Test
             }
 
             form = new Forms.TestRun.FormResistanceTestRun();
-            form.setTitle("TIME Test.");
+            form.setTitle("RESISTANCE Test.");
 
             setEvents();
 
