@@ -67,6 +67,7 @@ namespace Instrument
             // Calibration values a factory-adjusted unit holds: gains 1, offsets 0.
             foreach (ushort id in new ushort[] { 3, 4, 5, 6, 51, 52, 53, 54, 61, 62 }) SetVariable(id, 3, BitConverter.GetBytes(1f));
             foreach (ushort id in new ushort[] { 1, 2, 63, 64 }) SetVariable(id, 3, BitConverter.GetBytes(0f));
+            InitTce();
         }
 
         public InstrumentOptions Options { get { return options; } }
@@ -187,6 +188,7 @@ namespace Instrument
                 while (running && (n = s.Receive(buffer)) > 0)
                 {
                     Log("1662 <- " + n + " bytes");
+                    if (UsbPipeReceived(s, buffer, n)) continue;
                     s.Send(new byte[] { 0xFF });
                 }
             }
@@ -280,6 +282,7 @@ namespace Instrument
                         // The code is 2 decimal digits (2 hex digits for the commands that wait for an answer;
                         // both forms agree for 4, 5 and 7).
                         if (frame.Length < 3 || !int.TryParse(frame.Substring(1, 2), out int code)) return;
+                        if (HandleUsb(session, code, frame)) break;
                         HandleIOControl(session, code);
                         break;
                     }
@@ -440,7 +443,7 @@ namespace Instrument
                 case 0x14: // stored-test functions: refused while locked
                     if (d.Length >= 1 && (d[0] == 2 || d[0] == 3) && IsLockedNow())
                         return Packet(0x30, 0, STATUS_LOCKED, 0x14, d[0], d.Length > 1 ? d[1] : (byte)0);
-                    return null;
+                    return StoredTestFunction(session, d);
             }
             return null;
         }
@@ -562,7 +565,7 @@ namespace Instrument
         }
 
         /// <summary>Action 4 starts a test, or stops the one running. Locked: status 225 and no test. Otherwise
-        /// statuses 28, 3, then 4 when it completes (5 if stopped first); each start uses one counted execution.</summary>
+        /// statuses 28, 3, then its end status (OnTestDone; 5 if stopped first); each start uses one counted execution.</summary>
         void StartOrStopTest(Session session)
         {
             if (session.TestRunning)
@@ -592,8 +595,7 @@ namespace Instrument
                     if (!session.TestRunning || session.TestGeneration != generation) return;
                     session.TestRunning = false;
                 }
-                OnTestDone();
-                SendIrq(session, Packet(0x2A, STATUS_DONE));
+                SendIrq(session, Packet(0x2A, OnTestDone()));
             });
         }
 

@@ -56,6 +56,8 @@ namespace LANDABEX
             MVC.controladorMain = new ControladorPrincipal();
             MVC.controladorMain.setFormControl(mainForm);
             MVC.controladorConexion = new ControladorConexion();
+            MVC.controladorMantenimiento = new ControladorMantenimiento();
+            MVC.controladorManagementTestTCE = new LANDABEX.Controladores.Test.ControladorManagementTestTCE();
             MVC.controladorAlarm = new ControladorAlarm();
             MVC.controladortargetXML = new ControladorTargetXML();
             MVC.controladorOpentest = new ControladorOpenTest();
@@ -70,16 +72,18 @@ namespace LANDABEX
             MVC.controladorDBManagement = new LANDABEX.Controladores.DB.ControladorDBManagement();
             MVC.controladorMainSettings = new ControladorMainSettings();
             MVC.controladorSettings = new ControladorSettings();
+            MVC.controladorFileManager = new ControladorFileManager();
 
             MVC.controladorMain.SetItemsEvents();
         }
 
         /// <summary>
-        /// Loads the saved connections and shows the menu as it is with no instrument connected.
+        /// Loads the saved connections and the shipped firmware list, and shows the menu as it is with no instrument connected.
         /// </summary>
         public void Init()
         {
             MVC.controladorConexion.LoadConns();
+            MVC.controladortargetXML.Load();
             MVC.controladorAppSettings.Load();
             StatusLANDABEX.UpdateDeviceName();
             mainForm.UpdateName();

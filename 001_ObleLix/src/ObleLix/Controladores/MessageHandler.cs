@@ -42,7 +42,33 @@ namespace ObleLix.Controladores
                     Device.BeginInvokeOnMainThread(() => MVC.controladorExecuteTest.setContactStatus());
                     break;
                 case WM_MESSAGES.WM_FIRMWARE_VERSION_RECEIVED:
+                    // The version answer carries the model: the menu header shows the instrument's
+                    // name and serial from here on.
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        clases.StatusLANDABEX.UpdateDeviceName();
+                        MVC.controladorMain.getVista().UpdateName();
+                    });
+                    break;
+                case WM_MESSAGES.WM_MICROCONTROLLER_INFO__RECEIVED:
+                    // Asked for right after the version, so both the version and the
+                    // microcontroller ID are known here: the shipped firmware list is checked.
                     Device.BeginInvokeOnMainThread(() => MVC.controladorMain.CheckFirmwareProgammingAtBoot());
+                    break;
+                case WM_MESSAGES.WM_BATTERY_INFO_RECEIVED:
+                    Device.BeginInvokeOnMainThread(() => MVC.controladorBattery.SetBatteryValues());
+                    break;
+                case WM_MESSAGES.WM_READ_DATA_RECEIVED:
+                    // The TCE variables (44-50) go to the TCE controller, which waits for them.
+                    Seltetec.Libreria.CMDRecvFromIRQ cmdRead = (Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData;
+                    if (Seltetec.Libreria.CMDRecvFromIRQ.IsTCEValue(cmdRead.variable_Id))
+                        MVC.controladorTCE.setValue(cmdRead);
+                    break;
+                case WM_MESSAGES.WM_NFE_ANSWER:
+                    // Answers to the stored-test functions (command 20, subcommands 1-3).
+                    Seltetec.Libreria.DecodeNFECommand nfe = ((Seltetec.Libreria.CMDRecvFromIRQ)_data.objectData).DecodeAsNFE();
+                    if (LANDABEX.Targets.CONST.FUNCTION_SUBCMDS.IsFunctionSubcommand(nfe.cmdEnviodelNFE, nfe.subcmdEnviodelNFE))
+                        Device.BeginInvokeOnMainThread(() => MVC.controladorManagementTestTCE.setSatusReceived(nfe));
                     break;
             }
         }
