@@ -18,7 +18,7 @@ namespace LANDABEX.Tests
     public class MaintenanceTceTests : IDisposable
     {
         readonly Host host = new Host();
-        readonly InstrumentServer instrument = new InstrumentServer(new InstrumentOptions { StoredTests = 3 });
+        InstrumentServer instrument = new InstrumentServer(new InstrumentOptions { StoredTests = 3 });
 
         public MaintenanceTceTests(LoopbackFixture _fixture)
         {
@@ -127,6 +127,23 @@ namespace LANDABEX.Tests
             string screen = host.WaitFor("Test deleted.", 10000);
             Assert.DoesNotContain("Station 1", screen);
             Assert.Equal(new[] { "Station 2", "Station 3" }, instrument.StoredTestStations);
+        }
+
+        [Fact]
+        public void TceDelete_LockedInstrumentRefusesIt_TheTestStays()
+        {
+            instrument.Stop();
+            instrument = new InstrumentServer(new InstrumentOptions { StartLocked = true });
+            instrument.Start();
+            OpenTceList();
+
+            host.Do("pick Station 1");
+            host.Do("tap Delete");
+            host.WaitFor("Delete the selected test?");
+            host.Do("answer Yes");
+
+            Assert.Contains("row: Station 1", host.WaitFor("The test could not be deleted. Error code: 225", 10000));
+            Assert.Equal(3, instrument.StoredTestStations.Count);
         }
 
         [Fact]

@@ -20,7 +20,6 @@ namespace LANDABEX.Controladores.Test
     /// </summary>
     public class ControladorTCE : ControladorRecepcionTestTCE
     {
-        const int TIMEOUT_VARIABLES = 3000;
         const ushort PRIMERA_VARIABLE = (ushort)IDENTIFIERS.byteTCEEncode1;
         const ushort ULTIMA_VARIABLE = (ushort)IDENTIFIERS.byteTCETestSaved;
 
@@ -32,8 +31,8 @@ namespace LANDABEX.Controladores.Test
         }
 
         /// <summary>
-        /// Asks for variables 44-50, waits for their answers, then receives the list of the stored
-        /// tests into settingValues.ListOfTEst.
+        /// Asks for variables 44-50, waits for their answers (TIMEOUT ms, as for the list), then
+        /// receives the list of the stored tests into settingValues.ListOfTEst.
         /// </summary>
         internal async Task<Error> CargarTCE()
         {
@@ -46,7 +45,7 @@ namespace LANDABEX.Controladores.Test
                     Seltetec.Componentes.CYMEVIA700Core.Device.Targets.BPC700.Get(id);
 
                 int t1 = Environment.TickCount;
-                while (NumVariables() < ULTIMA_VARIABLE - PRIMERA_VARIABLE + 1 && Environment.TickCount - t1 < TIMEOUT_VARIABLES)
+                while (NumVariables() < ULTIMA_VARIABLE - PRIMERA_VARIABLE + 1 && Environment.TickCount - t1 < TIMEOUT)
                     await Task.Delay(20);
                 if (NumVariables() < ULTIMA_VARIABLE - PRIMERA_VARIABLE + 1)
                 {
