@@ -21,18 +21,18 @@ namespace ObleLix
         internal static ControladorTargetXML controladortargetXML;
         internal static ControladorOpenTest controladorOpentest;
         internal static ControladorBattery controladorBattery;
+        internal static ControladorFileManager controladorFileManager;
         internal static ControladorExecuteTest controladorExecuteTest;
         internal static ControladorRecepcionTest controladorRecepcionTest;
         internal static ControladorOpenCLoseTest controladorOpenCLoseTest;
         // Null until the issue of its job (stored tests) creates it.
         internal static ControladorTCE controladorTCE;
-        internal static LANDABEX.dataBase.ControladorDB controladorDB;
+        internal static ControladorDB controladorDB;
         internal static ControladorMainSettings controladorMainSettings;
         internal static ControladorSettings controladorSettings;
         // Screens whose controllers come with their own issues; until then only Init/Show are known.
         internal static ControladorBase controladorSelectTest;
         internal static ControladorBase controladorMantenimiento;
-        internal static ControladorBase controladorFileManager;
         internal static ControladorDBManagement controladorDBManagement;
         internal static ControladorAppSettings controladorAppSettings;
     }
