@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using CyreTo;
 using System.Threading;
-using System.Threading.Tasks;
 using AndroidHost;
+using CyreTo;
 using Instrument;
-using Seltetec.Componentes;
 using Xunit;
 
 namespace LANDABEX.Tests
@@ -18,21 +16,15 @@ namespace LANDABEX.Tests
     public class MaintenanceTceTests : IDisposable
     {
         readonly Host host = new Host();
-        InstrumentServer instrument = new InstrumentServer(new InstrumentOptions { StoredTests = 3 });
+        InstrumentServer instrument;
 
         public MaintenanceTceTests(LoopbackFixture _fixture)
         {
-            instrument.Start();
         }
 
         public void Dispose()
         {
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            host.Stop();
-            instrument.Stop();
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
-            System.Threading.Thread.Sleep(50);
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+            ConnectionTests.Stop(host, instrument);
         }
 
         string OpenMaintenance()
@@ -44,18 +36,12 @@ namespace LANDABEX.Tests
         }
 
         /// <summary>
-        /// Connects as the connection page's Connect does (its start sequence), then opens the TCE
-        /// list from the maintenance screen.
+        /// Connects through the connection page, then opens the TCE list from the maintenance
+        /// screen.
         /// </summary>
-        string OpenTceList()
+        string OpenTceList(InstrumentOptions _options = null)
         {
-            host.Start();
-            host.WaitFor("Execute test (disabled)");
-            // After the start-up on the UI thread, so the menu is wired when the start ends.
-            var conectado = new TaskCompletionSource<bool>();
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Task.Run(() => conectado.SetResult(ObleLix.MVC.controladorConexion.FuncionArranqueDevice("127.0.0.1"))));
-            Assert.True(conectado.Task.Result);
-            host.WaitFor("button: Execute test\n");
+            instrument = ConnectionTests.StartConnected(host, _options);
             host.Do("tap Maintenance");
             host.WaitFor("(FormMainFM)");
             host.Do("tap Import Test from CYMEVIA-TCE");
@@ -132,10 +118,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void TceDelete_LockedInstrumentRefusesIt_TheTestStays()
         {
-            instrument.Stop();
-            instrument = new InstrumentServer(new InstrumentOptions { StartLocked = true });
-            instrument.Start();
-            OpenTceList();
+            OpenTceList(new InstrumentOptions { StartLocked = true });
 
             host.Do("pick Station 1");
             host.Do("tap Delete");
