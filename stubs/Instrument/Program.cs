@@ -1,5 +1,5 @@
 // Stand-in for the breaker analyzer instrument: console entry point.
-// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]
+// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100] [--stored-tests 3]
 using System;
 using System.Globalization;
 using System.Threading;
@@ -26,7 +26,7 @@ namespace Instrument
                     case "--current": options.TestCurrent = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--starting-ms": options.StartingMs = int.Parse(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]");
+                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100] [--stored-tests 3]");
                         return 2;
                 }
             }
