@@ -162,7 +162,10 @@ namespace AndroidHost
                 case OxyPlot.Xamarin.Forms.PlotView plot:
                     var m = plot.Model;
                     Add(items, lines, "plot", m == null ? "(empty)" : (m.Title ?? "") + " (" + m.Series.Count + " series, "
-                        + m.Series.OfType<OxyPlot.Series.DataPointSeries>().Sum(s => s.Points.Count) + " points)", plot);
+                        + m.Series.OfType<OxyPlot.Series.DataPointSeries>().Sum(s => s.Points.Count) + " points)"
+                        + string.Concat(m.Series.OfType<OxyPlot.Series.DataPointSeries>().Select(s => " [" + s.Title + ": " + s.Points.Count
+                            + (s.Points.Count > 0 ? ", min " + s.Points.Min(p => p.Y).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
+                                + ", max " + s.Points.Max(p => p.Y).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "") + "]")), plot);
                     return;
                 case Image img:
                     if (HasTap(img)) Add(items, lines, "image", ImageName(img.Source), img);

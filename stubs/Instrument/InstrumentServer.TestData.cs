@@ -64,6 +64,7 @@ namespace Instrument
         {
             var frames = new List<byte[]>();
             if (testId == TEST_RESISTANCE) frames.AddRange(ResistanceFrames());
+            if (testId == TEST_TIME) frames.AddRange(TimeTestFrames());
             int keep = Math.Max(0, frames.Count - options.ResultFramesLost);
             frames.RemoveRange(keep, frames.Count - keep);
             return frames;

@@ -587,7 +587,7 @@ namespace Instrument
                 Thread.Sleep(options.StartingMs);
                 lock (state) { if (!session.TestRunning || session.TestGeneration != generation) return; }
                 SendIrq(session, Packet(0x2A, STATUS_IN_PROGRESS));
-                Thread.Sleep(300);
+                Thread.Sleep(TestRunMs());
                 lock (state)
                 {
                     if (!session.TestRunning || session.TestGeneration != generation) return;

@@ -16,6 +16,11 @@ namespace ObleLix.Controles
 
         public Color MainColor { get; private set; }
 
+        /// <summary>
+        /// The colour the button takes while what it switches is on.
+        /// </summary>
+        public Color ColorON { get; set; }
+
         public SELLEZOButton()
         {
             FontSize = FontUtils.getRelativeFontSize(UIConstant.SMCBUTTON_FONTSIZE_1);

@@ -39,6 +39,8 @@ namespace LANDABEX.Controladores.Test
             {
                 if (resistencia != null && resistencia.form != null)
                     return resistencia;
+                if (time != null && time.form != null)
+                    return time;
                 return null;
             }
         }
@@ -49,6 +51,8 @@ namespace LANDABEX.Controladores.Test
             {
                 if (resistencia != null && resistencia.form != null)
                     return resistencia.form;
+                if (time != null && time.form != null)
+                    return time.form;
                 return null;
             }
         }

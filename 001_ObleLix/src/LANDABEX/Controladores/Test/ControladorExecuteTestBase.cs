@@ -174,7 +174,7 @@ namespace LANDABEX.Controladores.Test
             return false;
         }
 
-        async void BShowDataResults_Clicked(object sender, EventArgs e)
+        protected async void BShowDataResults_Clicked(object sender, EventArgs e)
         {
             // Without a SectorviewerOwner, an error message is shown instead of the results panel.
             if (ensayo_ejecutado.SectorviewerOwner != null)

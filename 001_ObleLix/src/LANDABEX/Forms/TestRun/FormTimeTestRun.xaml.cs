@@ -2,8 +2,6 @@ using ObleLix.Controles;
 using ObleLix.CustomControl;
 using ObleLix.Forms;
 using Seltetec.CoreSettings;
-using Seltetec.DataStruct.Common;
-using EuroBrakerPlus.Plotting;
 using LANDABEX.Controladores.Test;
 using LANDABEX.Controles.Plot;
 using LANDABEX.Controles.TestRun;

@@ -34,6 +34,7 @@ namespace LANDABEX.classes.IOChannel
             sv.TagEnsayo = _settings;
             if (!_isResistance)
             {
+                LeeOffsetsCorriente(_settings);
                 sv.ProcesaDatosBinarios(TestResults[ReceivedBuffer.BUFFER_CONTACT_STATUS], _settings);
                 sv.ProcesaDatosAnalogicos(TestResults[ReceivedBuffer.BUFFER_ICLOSE_ITRIP], _settings, false);
             }
