@@ -189,6 +189,7 @@ namespace Instrument
                 {
                     Log("1662 <- " + n + " bytes");
                     if (UsbPipeReceived(s, buffer, n)) continue;
+                    NetworkPipeData(buffer, n);
                     s.Send(new byte[] { 0xFF });
                 }
             }
@@ -283,6 +284,7 @@ namespace Instrument
                         // both forms agree for 4, 5 and 7).
                         if (frame.Length < 3 || !int.TryParse(frame.Substring(1, 2), out int code)) return;
                         if (HandleUsb(session, code, frame)) break;
+                        if (HandleNetworkIOControl(code, frame)) break;
                         HandleIOControl(session, code);
                         break;
                     }
@@ -589,7 +591,7 @@ namespace Instrument
                 Thread.Sleep(options.StartingMs);
                 lock (state) { if (!session.TestRunning || session.TestGeneration != generation) return; }
                 SendIrq(session, Packet(0x2A, STATUS_IN_PROGRESS));
-                Thread.Sleep(300);
+                Thread.Sleep(TestRunMs());
                 lock (state)
                 {
                     if (!session.TestRunning || session.TestGeneration != generation) return;
