@@ -189,6 +189,7 @@ namespace Instrument
                 {
                     Log("1662 <- " + n + " bytes");
                     NetworkPipeData(buffer, n);
+                    if (UsbPipeReceived(s, buffer, n)) continue;
                     s.Send(new byte[] { 0xFF });
                 }
             }
@@ -283,6 +284,7 @@ namespace Instrument
                         // both forms agree for 4, 5 and 7).
                         if (frame.Length < 3 || !int.TryParse(frame.Substring(1, 2), out int code)) return;
                         if (HandleNetworkIOControl(code, frame)) break;
+                        if (HandleUsb(session, code, frame)) break;
                         HandleIOControl(session, code);
                         break;
                     }
@@ -565,7 +567,7 @@ namespace Instrument
         }
 
         /// <summary>Action 4 starts a test, or stops the one running. Locked: status 225 and no test. Otherwise
-        /// statuses 28, 3, then 4 when it completes (5 if stopped first); each start uses one counted execution.</summary>
+        /// statuses 28, 3, then its end status (OnTestDone; 5 if stopped first); each start uses one counted execution.</summary>
         void StartOrStopTest(Session session)
         {
             if (session.TestRunning)
@@ -595,8 +597,7 @@ namespace Instrument
                     if (!session.TestRunning || session.TestGeneration != generation) return;
                     session.TestRunning = false;
                 }
-                OnTestDone();
-                SendIrq(session, Packet(0x2A, STATUS_DONE));
+                SendIrq(session, Packet(0x2A, OnTestDone()));
             });
         }
 

@@ -1,11 +1,10 @@
-using System.Collections.Generic;
 using LANDABEX.classes.IOChannel;
 using ObleLix.Settings;
 using Seltetec.CoreSettings;
 
-// The pieces of the time test (issue 8) that the database page
-// (ControladorDBManagement, FormLoadedtestList) names, in their smallest form so that page builds
-// before those issues land. Its own code replaces them: this file goes then.
+// The pieces of the time test (issue 8) that the database page (ControladorDBManagement) names,
+// in their smallest form so that page builds before that issue lands. Its own code replaces them:
+// this file goes then.
 
 namespace LANDABEX.classes.IOChannel
 {
