@@ -188,8 +188,8 @@ namespace Instrument
                 while (running && (n = s.Receive(buffer)) > 0)
                 {
                     Log("1662 <- " + n + " bytes");
-                    NetworkPipeData(buffer, n);
                     if (UsbPipeReceived(s, buffer, n)) continue;
+                    NetworkPipeData(buffer, n);
                     s.Send(new byte[] { 0xFF });
                 }
             }
@@ -283,8 +283,8 @@ namespace Instrument
                         // The code is 2 decimal digits (2 hex digits for the commands that wait for an answer;
                         // both forms agree for 4, 5 and 7).
                         if (frame.Length < 3 || !int.TryParse(frame.Substring(1, 2), out int code)) return;
-                        if (HandleNetworkIOControl(code, frame)) break;
                         if (HandleUsb(session, code, frame)) break;
+                        if (HandleNetworkIOControl(code, frame)) break;
                         HandleIOControl(session, code);
                         break;
                     }
@@ -591,7 +591,7 @@ namespace Instrument
                 Thread.Sleep(options.StartingMs);
                 lock (state) { if (!session.TestRunning || session.TestGeneration != generation) return; }
                 SendIrq(session, Packet(0x2A, STATUS_IN_PROGRESS));
-                Thread.Sleep(300);
+                Thread.Sleep(TestRunMs());
                 lock (state)
                 {
                     if (!session.TestRunning || session.TestGeneration != generation) return;
