@@ -24,6 +24,9 @@ namespace LANDABEX.Tests
         public void Dispose()
         {
             ConnectionTests.Stop(host, instrument);
+            // A run left locked (code 21, 225) keeps the page's close lock, a static of the app: a new
+            // process starts without it.
+            ObleLix.clases.StatusLANDABEX.CloseWindowLocked = false;
         }
 
         /// <summary>The app connected, through its connection page, to an instrument with these options.</summary>

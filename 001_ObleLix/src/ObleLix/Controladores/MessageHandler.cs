@@ -14,10 +14,16 @@ namespace ObleLix.Controladores
         {
         }
 
+        // The handler that routes: an App made again in the same process (its activity recreated)
+        // brings its own, which replaces the earlier one, so each message is handled once.
+        static MessageHandler activo;
+
         public void Init()
         {
+            activo?.Deinit();
             WinMSG.FireEventWM_Message -= WinMSG_FireEventWM_Message;
             WinMSG.FireEventWM_Message += WinMSG_FireEventWM_Message;
+            activo = this;
         }
 
         public void Deinit()
