@@ -259,6 +259,56 @@ namespace LANDABEX.Tests
         }
 
         [Fact]
+        public void SaveAfterTimeRun_ThenShowIt_PlotsAsRun()
+        {
+            StartConnected();
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            Create("Sub1");
+            host.WaitFor("button: Close database\n");
+            host.Do("tap home");
+            TestSettings t = CYMEVIA700Core.CYMEVIADevice.settings.testSettings;
+            t.NombreEstacion = "South";
+            t.Operacion = 4;   // O-C-O
+            t.RecLength = 2;   // 800 ms
+            t.Trigger = 0;
+            t.Debounce = 0;
+            t.DurClose = 100;
+            t.DurOpen = 60;
+            t.Interval1 = 300;
+            t.Interval2 = 300;
+            MVC.controladorSettings.Enviar();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => instrument.VariableValue(14) == 3, 5000));
+            host.Do("tap Execute test");
+            host.WaitFor("row: TIME TEST");
+            host.Do("tap TIME TEST");
+            host.WaitFor("(FormTimeTestRun)");
+            host.Do("tap play48");
+            string screen;
+            screen = host.WaitFor("label: Main 1", 15000);
+
+            // The page's own menu is the second one (the first holds the plot tools).
+            string menu = screen.Split('\n').Last(l => l.EndsWith("button: menu24.png"));
+            host.Do("tap " + menu.Substring(0, menu.IndexOf(' ')));
+            host.Do("tap save2");
+            host.WaitFor("toast: Test saved!.");
+            host.Do("tap Exit");
+            host.WaitFor("(FormSelectTestToRun)");
+            host.Do("tap home");
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            host.Do("tap Stored tests");
+            screen = host.WaitFor("(FormLoadedtestList)");
+            host.Do("pick " + Num(screen, "row: South"));
+            host.Do("tap Show");
+
+            host.WaitFor("TIME Test.  (FormTimeTestRun)", 15000);
+            screen = host.WaitFor("plot: Contacts (5 series");
+            Assert.Contains("plot: Coil currents (2 series, 1598 points) [Ic: 799, min -0.35, max 5.02] [Io: 799, min -0.27, max 4.01]", screen);
+            Assert.Contains("plot: Contacts (5 series, 40 points) [Main 1: 8, min 12.00, max 14.00]", screen);
+        }
+
+        [Fact]
         public void LoadStoredResistanceTest_IntoItsRunPageAndTheTestSettings()
         {
             StartConnected();
