@@ -184,6 +184,27 @@ namespace LANDABEX.Tests
         }
 
         [Fact]
+        public void ShowOneTest_TimesAndPlotsReadOnly()
+        {
+            WriteTestFile(Path.Combine(storage, "tests.ebd"));
+            OpenInPicker("tests.ebd");
+            string screen = host.WaitFor("Tests: tests.ebd");
+
+            host.Do("pick " + Num(screen, "North"));
+            host.Do("tap Show");
+
+            screen = host.WaitFor("(FormShowTestLoaded)");
+            host.Do("wait 500");
+            host.Do("tap " + Num(host.Screen(), "button: menu24.png"));
+            screen = host.WaitFor("Results:");
+            Assert.Contains("Main 1: C 49.9 ms", screen);
+            Assert.Contains("Aux 1: C 49.9 ms", screen);
+            Assert.Contains("Ic max: 30.69 A", screen);
+            Assert.Contains("plot: Coil currents (2 series, 398 points)", screen);
+            Assert.DoesNotContain("play48", screen);
+        }
+
+        [Fact]
         public void OpenFileThatIsNotATestFile_AlertsTheReason()
         {
             File.WriteAllText(Path.Combine(storage, "notes.txt"), "shopping list\n");

@@ -90,6 +90,30 @@ namespace LANDABEX.Controladores.Test
             return true;
         }
 
+        /// <summary>
+        /// A test of a legacy test file shown read-only (FormShowTestLoaded), with the settings,
+        /// buffers and viewer it comes with; it is drawn when its page appears. False while a form
+        /// is open.
+        /// </summary>
+        public bool ShowTestLoaded(Ensayo_extended _ensayo)
+        {
+            if (form != null)
+            {
+                return false;
+            }
+
+            form = new FormShowTestLoaded();
+            form.setTitle("TIME Test.");
+            setEvents();
+            form.InitializePlots(new EncoderSettings());
+
+            ensayo_ejecutado = _ensayo;
+            form.IsRefreshPlotEnabledAtLoading = true;
+            // Not running: the results, zoom and report buttons of the decoded test are enabled.
+            BlockScreen(false);
+            return true;
+        }
+
         void CreaForm()
         {
             form = new FormTimeTestRun();

@@ -46,7 +46,23 @@ namespace LANDABEX.Controladores.Test
             formlist = new FormLoadedtestList();
             formlist.setDeleteButtonVisible(false);
             formlist.FireEventSelectedTest += Formlist_FireEventSelectedTest;
+            formlist.FireEventShowTest += Formlist_FireEventShowTest;
             formlist.setTestList(this);
+        }
+
+        /// <summary>
+        /// Show: the test on the time-test page in its read-only form (FormShowTestLoaded), decoded
+        /// as a test received from the instrument. Nothing when a test page is already open.
+        /// </summary>
+        private async void Formlist_FireEventShowTest(int index, object _sector)
+        {
+            Ensayo_extended ensayo = EnsayoParaBD(ListaEnsayos[index]);
+            ensayo.SectorviewerOwner = await ensayo.GetdataFromTestReceived((TestSettings)ensayo.Ensayo, false);
+            controladorExecuteTest.setTimeTest();
+            if (controladorExecuteTest.time.ShowTestLoaded(ensayo))
+            {
+                controladorExecuteTest.time.Show();
+            }
         }
 
         /// <summary>
