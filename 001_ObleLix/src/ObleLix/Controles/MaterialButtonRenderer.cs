@@ -10,6 +10,7 @@ using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 using Object = Java.Lang.Object;
 using View = Android.Views.View;
+using Button = Xamarin.Forms.Button;
 
 namespace ObleLix.controles
 {

@@ -21,6 +21,12 @@ namespace ObleLix.Controles
         /// </summary>
         public Color ColorON { get; set; }
 
+        /// <summary>
+        /// True when the button's size is set by the control or page that holds it (menus set it
+        /// before giving the button its width and height).
+        /// </summary>
+        public bool TamañoModificable { get; set; }
+
         public SELLEZOButton()
         {
             FontSize = FontUtils.getRelativeFontSize(UIConstant.SMCBUTTON_FONTSIZE_1);
