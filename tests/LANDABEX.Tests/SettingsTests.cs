@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using AndroidHost;
 using CyreTo;
@@ -21,36 +20,23 @@ namespace LANDABEX.Tests
     public class SettingsTests : IDisposable
     {
         readonly Host host = new Host();
-        readonly InstrumentServer instrument = new InstrumentServer(new InstrumentOptions());
+        InstrumentServer instrument;
 
         public SettingsTests(LoopbackFixture _fixture)
         {
-            instrument.Start();
         }
 
         public void Dispose()
         {
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            host.Stop();
-            instrument.Stop();
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
-            Thread.Sleep(50);
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+            ConnectionTests.Stop(host, instrument);
         }
 
         static CYMEVIA700Settings Settings { get { return CYMEVIA700Core.CYMEVIADevice.settings; } }
 
-        /// <summary>Starts the app to its main menu and connects it to the instrument.</summary>
+        /// <summary>Starts the app and connects it to the instrument from the connection page.</summary>
         void StartConnected()
         {
-            host.Start();
-            host.WaitFor("Execute test (disabled)");
-            Assert.True(CYMEVIA700Core.CYMEVIADevice.ConnectToDevice("127.0.0.1"));
-            IOevent.Init();
-            CYMEVIA700Core.CYMEVIADevice.Targets.IOControl.Init();
-            Assert.True(CYMEVIA700Core.CYMEVIADevice.InitializeDevice());
-            OnUi(() => Call(Controller("controladorMain"), "EnableButtons", true));
-            host.WaitFor("button: Settings\n");
+            instrument = ConnectionTests.StartConnected(host);
         }
 
         /// <summary>Opens the test settings page with the settings button of the test selection.</summary>
@@ -69,21 +55,6 @@ namespace LANDABEX.Tests
         {
             string r = host.Do(_command);
             Assert.True(r.StartsWith("tapped") || r.StartsWith("typed"), _command + " -> " + r + "\n" + host.Screen());
-        }
-
-        static object Controller(string _name)
-        {
-            return typeof(ObleLix.MVC).GetField(_name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        }
-
-        static void Call(object _target, string _method, params object[] _args)
-        {
-            _target.GetType().GetMethod(_method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_target, _args);
-        }
-
-        static void OnUi(Action _action)
-        {
-            StandIns.UiLoop.Invoke(() => { _action(); return 0; });
         }
 
         /// <summary>The number of the screen item whose text is _text, plus _offset.</summary>
@@ -135,8 +106,7 @@ namespace LANDABEX.Tests
             Assert.Equal("North yard", Settings.testSettings.NombreEstacion);
 
             // A new start: only what the settings file holds comes back.
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            host.Stop();
+            ConnectionTests.Stop(host, instrument);
             Settings.NombreEstacion_Global = "";
             Settings.Type_NUM_CONTROL = DeviceSettings.TYPE_CONTROL.PAD_CONTROL;
             StartConnected();
