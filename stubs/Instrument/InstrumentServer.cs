@@ -188,6 +188,7 @@ namespace Instrument
                 while (running && (n = s.Receive(buffer)) > 0)
                 {
                     Log("1662 <- " + n + " bytes");
+                    if (UsbPipeReceived(s, buffer, n)) continue;
                     s.Send(new byte[] { 0xFF });
                 }
             }
@@ -281,6 +282,7 @@ namespace Instrument
                         // The code is 2 decimal digits (2 hex digits for the commands that wait for an answer;
                         // both forms agree for 4, 5 and 7).
                         if (frame.Length < 3 || !int.TryParse(frame.Substring(1, 2), out int code)) return;
+                        if (HandleUsb(session, code, frame)) break;
                         HandleIOControl(session, code);
                         break;
                     }
@@ -563,7 +565,7 @@ namespace Instrument
         }
 
         /// <summary>Action 4 starts a test, or stops the one running. Locked: status 225 and no test. Otherwise
-        /// statuses 28, 3, then 4 when it completes (5 if stopped first); each start uses one counted execution.</summary>
+        /// statuses 28, 3, then its end status (OnTestDone; 5 if stopped first); each start uses one counted execution.</summary>
         void StartOrStopTest(Session session)
         {
             if (session.TestRunning)
@@ -593,8 +595,7 @@ namespace Instrument
                     if (!session.TestRunning || session.TestGeneration != generation) return;
                     session.TestRunning = false;
                 }
-                OnTestDone();
-                SendIrq(session, Packet(0x2A, STATUS_DONE));
+                SendIrq(session, Packet(0x2A, OnTestDone()));
             });
         }
 

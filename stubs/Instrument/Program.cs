@@ -1,5 +1,5 @@
 // Stand-in for the breaker analyzer instrument: console entry point.
-// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]
+// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]
 using System;
 using System.Globalization;
 using System.Threading;
@@ -20,12 +20,13 @@ namespace Instrument
                     case "--model": options.Model = (byte)(args[++i].StartsWith("6") ? 6 : 7); break;
                     case "--firmware": options.FirmwareVersion = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--locked": options.StartLocked = true; break;
+                    case "--usb": options.UsbFolder = args[++i]; break;
                     case "--quiet": options.Log = null; break;
                     case "--resistance": options.ContactResistance = Array.ConvertAll(args[++i].Split(','), r => float.Parse(r, CultureInfo.InvariantCulture) * 1e-6f); break;
                     case "--current": options.TestCurrent = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--starting-ms": options.StartingMs = int.Parse(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]");
+                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100]");
                         return 2;
                 }
             }
