@@ -27,6 +27,8 @@ namespace LANDABEX.Tests
         public DatabaseTests(LoopbackFixture _fixture)
         {
             Clean();
+            // A new start is a new process on the device: no test page left locking the screen.
+            ObleLix.clases.StatusLANDABEX.CloseWindowLocked = false;
         }
 
         /// <summary>No database files, and none to reopen at the next start.</summary>
