@@ -72,13 +72,14 @@ namespace LANDABEX.classes.Conexiones
         }
 
         /// <summary>
-        /// Takes every whole frame out of bufferRecieved; bytes before a "###" are dropped.
+        /// Takes every whole frame out of bufferRecieved; bytes before a '#' are dropped (a block
+        /// that starts with one '#' is a text command, left for ProcesarTexto).
         /// </summary>
         void ExtraerTramas()
         {
             lock (bufferRecieved)
             {
-                while (bufferRecieved.Count >= 3 && !(bufferRecieved[0] == '#' && bufferRecieved[1] == '#' && bufferRecieved[2] == '#'))
+                while (bufferRecieved.Count > 0 && bufferRecieved[0] != '#')
                     bufferRecieved.RemoveAt(0);
 
                 while (IsStartData(bufferRecieved) && bufferRecieved.Count >= ObleLix.ReceivedBuffer.TAM_HEADER_BUFFER + TAM_LENGTH)
