@@ -29,34 +29,40 @@ namespace LANDABEX.Tests
 
         public TimeTestTests(LoopbackFixture _fixture)
         {
+            DropStaleMessageHandlers();
+        }
+
+        /// <summary>
+        /// Apps that earlier tests started in this process (a process of their own on a tablet) left
+        /// their message handlers subscribed to the core's messages; each would hand the status codes
+        /// to the test page again.
+        /// </summary>
+        static void DropStaleMessageHandlers()
+        {
+            FieldInfo field = typeof(CyreTo.WinMSG).GetField("FireEventWM_Message", BindingFlags.Static | BindingFlags.NonPublic);
+            var handlers = (Delegate)field.GetValue(null);
+            if (handlers == null) return;
+            foreach (Delegate d in handlers.GetInvocationList())
+                if (d.Target is ObleLix.Controladores.MessageHandler)
+                    handlers = Delegate.Remove(handlers, d);
+            field.SetValue(null, handlers);
         }
 
         public void Dispose()
         {
-            host.Stop();
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            instrument?.Stop();
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
-            Thread.Sleep(50);
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+            DropStaleMessageHandlers();
+            ConnectionTests.Stop(host, instrument);
             ObleLix.clases.StatusLANDABEX.IsFactoryFilterMeasureEnabled = false;
             CYMEVIA700Core.CYMEVIADevice.settings.encoderSettings.EncoderSelection = EncoderSettings.SELECT_ENCODERS.NONE;
         }
 
         /// <summary>
-        /// The app connected to the instrument, the test settings sent to it (operation and
+        /// The app connected to the instrument through the connection page, the test settings sent to it (operation and
         /// record length 0-based, as the settings page keeps them), and the time test page open.
         /// </summary>
-        string OpenTimeTest(byte _operacion, byte _recLength)
+        string OpenTimeTest(byte _operacion, byte _recLength, InstrumentOptions _options = null)
         {
-            instrument = new InstrumentServer(new InstrumentOptions());
-            instrument.Start();
-            host.Start();
-            host.WaitFor("Execute test (disabled)");
-            Thread.Sleep(1500);
-            object conexion = typeof(ObleLix.MVC).GetField("controladorConexion", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            Assert.True((bool)conexion.GetType().GetMethod("FuncionArranqueDevice", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(conexion, new object[] { "127.0.0.1" }));
-            host.WaitFor("button: Execute test\n");
+            instrument = ConnectionTests.StartConnected(host, _options);
 
             TestSettings t = CYMEVIA700Core.CYMEVIADevice.settings.testSettings;
             t.Operacion = _operacion;
@@ -105,8 +111,8 @@ namespace LANDABEX.Tests
             Assert.Contains("label: Aux 2: C 33.0 ms O 358.0 ms C 633.0 ms\n", screen);
             Assert.InRange(Number(screen, @"Ic max: ([\d.]+) A"), 4.86, 5.14);
             Assert.InRange(Number(screen, @"Io max: ([\d.]+) A"), 3.86, 4.14);
-            Assert.Contains("plot: Coil currents (2 series, 1598 points) [Ic: 799", screen);
-            Assert.Contains("plot: Contacts (5 series, 40 points) [Main 1: 8", screen);
+            Assert.True(screen.Contains("plot: Coil currents (2 series, 1598 points) [Ic: 799"), screen);
+            Assert.True(screen.Contains("plot: Contacts (5 series, 40 points) [Main 1: 8"), screen);
 
             // The encoder plot takes the current plot's place: travel from 0.5 V to 4.5 V of the
             // 5.3 V supply over the 1000 mm stroke.
@@ -136,13 +142,15 @@ namespace LANDABEX.Tests
         [Fact]
         public void Stop_DuringARun_UnblocksTheScreenAndNoResultsCome()
         {
-            OpenTimeTest(0, 4);   // 2000 ms: the instrument records that long before it is done
+            // While the instrument starts the test (status 28, 3 s here) the stop button is free; once the
+            // test is in progress the app shows its busy message until the data comes.
+            OpenTimeTest(0, 0, new InstrumentOptions { StartingMs = 3000 });
             Do("tap play48");
             host.WaitFor("button: stop48\n");
             Do("tap stop48");
 
             host.WaitFor("button: play48\n");
-            Thread.Sleep(3500);
+            Thread.Sleep(5000);
             string screen = host.Screen();
             Assert.DoesNotContain("label: Main 1", screen);
             Assert.Contains("plot: Coil currents (2 series, 0 points)", screen);
