@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AndroidHost;
+using Instrument;
 using CyreTo;
 using DBManager.classes.Modelos;
 using LANDABEX.classes.IOChannel;
@@ -21,8 +22,15 @@ namespace LANDABEX.Tests
     public class DatabaseTests : IDisposable
     {
         readonly Host host = new Host();
+        InstrumentServer instrument;
 
         public DatabaseTests(LoopbackFixture _fixture)
+        {
+            Clean();
+        }
+
+        /// <summary>No database files, and none to reopen at the next start.</summary>
+        static void Clean()
         {
             foreach (var f in Directory.GetFiles(UtilPath.DBPath)) File.Delete(f);
             File.Delete(Path.Combine(UtilPath.SettingsPath, DeviceSettings.FILE));
@@ -31,7 +39,13 @@ namespace LANDABEX.Tests
         public void Dispose()
         {
             host.Stop();
+            if (instrument != null)
+            {
+                CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
+                instrument.Stop();
+            }
             MVC.controladorDB?.Close();
+            Clean();
             CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
             System.Threading.Thread.Sleep(50);
             CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
@@ -52,6 +66,19 @@ namespace LANDABEX.Tests
             host.WaitFor("Execute test (disabled)");
             host.Do("tap Databases");
             return host.WaitFor("(FormDBmanagement)");
+        }
+
+        /// <summary>The app connected to the instrument stand-in by its own start-up routine (the
+        /// connection page's job, issue 5), on its main menu.</summary>
+        void StartConnected()
+        {
+            instrument = new InstrumentServer(new InstrumentOptions());
+            instrument.Start();
+            host.Start();
+            host.WaitFor("Execute test (disabled)");
+            System.Threading.Thread.Sleep(1500);
+            Assert.True(MVC.controladorConexion.FuncionArranqueDevice("127.0.0.1"));
+            host.WaitFor("button: Execute test\n");
         }
 
         void Create(string name)
@@ -200,6 +227,105 @@ namespace LANDABEX.Tests
             Assert.Equal(51, test.BufferResultVariables.Length);
             Assert.Equal("85.0\u0018\u0019", test.Rcnt1);
             Assert.Equal(1.05f, BitConverter.ToSingle(test.CalibrationValuesBytes, Test.POS_CAL_VREF * 4));
+        }
+
+        [Fact]
+        public void SaveAfterResistanceRun_WithNoDatabaseOpen_OpensOneFirst()
+        {
+            var made = new LANDABEX.dataBase.ControladorDB();
+            made.CreateDBFilename(DBFile("Sub1"));
+            made.Close();
+            StartConnected();
+            host.Do("tap Execute test");
+            host.WaitFor("RESISTANCE TEST");
+            host.Do("tap RESISTANCE TEST");
+            host.WaitFor("R1: ---");
+            host.Do("tap play48");
+            host.WaitFor("toast: Test completed!");
+
+            host.Do("tap menu24.png");
+            host.Do("tap save2");
+            host.WaitFor("There is no Database open.");
+            host.Do("answer Yes");
+            string screen = host.WaitFor("popup: Select database");
+            host.Do("pick " + Num(screen, "row: Sub1.dbx"));
+            host.Do("tap OK");
+            host.WaitFor("toast: Test saved!.");
+
+            var test = MVC.controladorDB.servicesTests.ObtenerTabla().Result.Single();
+            Assert.Equal((byte)1, test.TypeTest);
+            Assert.Equal("85.0\u0018\u0019", test.Rcnt1);
+            Assert.Equal(51, test.BufferResultVariables.Length);
+        }
+
+        [Fact]
+        public void SaveAfterTimeRun_ThenShowIt_PlotsAsRun()
+        {
+            StartConnected();
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            Create("Sub1");
+            host.WaitFor("button: Close database\n");
+            host.Do("tap home");
+            TestSettings t = CYMEVIA700Core.CYMEVIADevice.settings.testSettings;
+            t.NombreEstacion = "South";
+            t.Operacion = 4;   // O-C-O
+            t.RecLength = 2;   // 800 ms
+            t.Trigger = 0;
+            t.Debounce = 0;
+            t.DurClose = 100;
+            t.DurOpen = 60;
+            t.Interval1 = 300;
+            t.Interval2 = 300;
+            MVC.controladorSettings.Enviar();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => instrument.VariableValue(14) == 3, 5000));
+            host.Do("tap Execute test");
+            host.WaitFor("row: TIME TEST");
+            host.Do("tap TIME TEST");
+            host.WaitFor("(FormTimeTestRun)");
+            host.Do("tap play48");
+            string screen;
+            screen = host.WaitFor("label: Main 1", 15000);
+
+            // The page's own menu is the second one (the first holds the plot tools).
+            string menu = screen.Split('\n').Last(l => l.EndsWith("button: menu24.png"));
+            host.Do("tap " + menu.Substring(0, menu.IndexOf(' ')));
+            host.Do("tap save2");
+            host.WaitFor("toast: Test saved!.");
+            host.Do("tap Exit");
+            host.WaitFor("(FormSelectTestToRun)");
+            host.Do("tap home");
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            host.Do("tap Stored tests");
+            screen = host.WaitFor("(FormLoadedtestList)");
+            host.Do("pick " + Num(screen, "row: South"));
+            host.Do("tap Show");
+
+            host.WaitFor("TIME Test.  (FormTimeTestRun)", 15000);
+            screen = host.WaitFor("plot: Contacts (5 series");
+            Assert.Contains("plot: Coil currents (2 series, 1598 points) [Ic: 799, min -0.35, max 5.02] [Io: 799, min -0.27, max 4.01]", screen);
+            Assert.Contains("plot: Contacts (5 series, 40 points) [Main 1: 8, min 12.00, max 14.00]", screen);
+        }
+
+        [Fact]
+        public void LoadStoredResistanceTest_IntoItsRunPageAndTheTestSettings()
+        {
+            StartConnected();
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            Create("Sub1");
+            host.WaitFor("button: Close database\n");
+            Assert.True(MVC.controladorDB.SaveTest_V2_async(ResistanceRun(), true).Result.IsOk);
+            host.Do("tap Stored tests");
+            string screen = host.WaitFor("(FormLoadedtestList)");
+
+            host.Do("pick " + Num(screen, "row: "));
+            host.Do("tap Load");
+
+            host.WaitFor("RESISTANCE Test.  (FormResistanceTestRun)");
+            host.WaitFor("R1: 85.0");
+            Assert.Equal("North", CYMEVIA700Core.Device.settings.testSettings.NombreEstacion);
         }
 
         [Fact]

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using CyreTo;
 using System.Threading;
-using System.Threading.Tasks;
 using AndroidHost;
+using CyreTo;
 using Instrument;
-using Seltetec.Componentes;
 using Xunit;
 
 namespace LANDABEX.Tests
@@ -18,21 +16,15 @@ namespace LANDABEX.Tests
     public class MaintenanceTceTests : IDisposable
     {
         readonly Host host = new Host();
-        readonly InstrumentServer instrument = new InstrumentServer(new InstrumentOptions { StoredTests = 3 });
+        InstrumentServer instrument;
 
         public MaintenanceTceTests(LoopbackFixture _fixture)
         {
-            instrument.Start();
         }
 
         public void Dispose()
         {
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            host.Stop();
-            instrument.Stop();
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
-            System.Threading.Thread.Sleep(50);
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+            ConnectionTests.Stop(host, instrument);
         }
 
         string OpenMaintenance()
@@ -44,18 +36,12 @@ namespace LANDABEX.Tests
         }
 
         /// <summary>
-        /// Connects as the connection page's Connect does (its start sequence), then opens the TCE
-        /// list from the maintenance screen.
+        /// Connects through the connection page, then opens the TCE list from the maintenance
+        /// screen.
         /// </summary>
-        string OpenTceList()
+        string OpenTceList(InstrumentOptions _options = null)
         {
-            host.Start();
-            host.WaitFor("Execute test (disabled)");
-            // After the start-up on the UI thread, so the menu is wired when the start ends.
-            var conectado = new TaskCompletionSource<bool>();
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Task.Run(() => conectado.SetResult(ObleLix.MVC.controladorConexion.FuncionArranqueDevice("127.0.0.1"))));
-            Assert.True(conectado.Task.Result);
-            host.WaitFor("button: Execute test\n");
+            instrument = ConnectionTests.StartConnected(host, _options);
             host.Do("tap Maintenance");
             host.WaitFor("(FormMainFM)");
             host.Do("tap Import Test from CYMEVIA-TCE");
@@ -127,6 +113,20 @@ namespace LANDABEX.Tests
             string screen = host.WaitFor("Test deleted.", 10000);
             Assert.DoesNotContain("Station 1", screen);
             Assert.Equal(new[] { "Station 2", "Station 3" }, instrument.StoredTestStations);
+        }
+
+        [Fact]
+        public void TceDelete_LockedInstrumentRefusesIt_TheTestStays()
+        {
+            OpenTceList(new InstrumentOptions { StartLocked = true });
+
+            host.Do("pick Station 1");
+            host.Do("tap Delete");
+            host.WaitFor("Delete the selected test?");
+            host.Do("answer Yes");
+
+            Assert.Contains("row: Station 1", host.WaitFor("The test could not be deleted. Error code: 225", 10000));
+            Assert.Equal(3, instrument.StoredTestStations.Count);
         }
 
         [Fact]

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using AndroidHost;
 using CyreTo;
 using Instrument;
-using Seltetec.Componentes;
 using Xunit;
 
 namespace LANDABEX.Tests
@@ -19,7 +18,7 @@ namespace LANDABEX.Tests
     public class UsbFileManagerTests : IDisposable
     {
         readonly Host host = new Host();
-        readonly InstrumentServer instrument;
+        InstrumentServer instrument;
         readonly string stick = Path.Combine(Path.GetTempPath(), "landabex-usb-" + Guid.NewGuid().ToString("N"));
         readonly byte[] contenido = Enumerable.Range(0, 2500).Select(i => (byte)('a' + i % 26)).ToArray();
 
@@ -29,53 +28,28 @@ namespace LANDABEX.Tests
             File.WriteAllText(Path.Combine(stick, "SUB", "IN.TXT"), "inside");
             File.WriteAllBytes(Path.Combine(stick, "B.TXT"), contenido);
             File.WriteAllBytes(Path.Combine(stick, "EMPTY.TXT"), new byte[0]);
-            instrument = new InstrumentServer(new InstrumentOptions { UsbFolder = stick });
-            instrument.Start();
         }
 
         public void Dispose()
         {
-            // Leaving the screen ends its USB session, as a user going home does.
-            host.Do("tap home");
-            host.Stop();
-            CYMEVIA700Core.CYMEVIADevice.CloseConnectionByUser();
-            instrument.Stop();
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = true;
-            System.Threading.Thread.Sleep(50);
-            CYMEVIA700Core.CYMEVIADevice.status.CerrandoAplicacion = false;
+            // Leaving the screen ends its USB session, as a user closing it does.
+            if (!host.Screen().Contains("(FormUSBFileManager)")) host.Do("tap home");
+            host.Do("tap Close");
+            ConnectionTests.Stop(host, instrument);
             try { Directory.Delete(stick, true); } catch (IOException) { }
         }
 
-        /// <summary>Starts the app, connects it to the instrument and opens the USB file manager at the stick's root.</summary>
-        string OpenFileManager()
-        {
-            StartConnected();
-            return OpenAgain();
-        }
-
+        /// <summary>Starts the app connected to the instrument (its stick is the folder) on the main menu.</summary>
         void StartConnected()
         {
-            host.Start();
-            host.WaitFor("Execute test (disabled)");
-            Connect();
-            host.WaitFor("button: USB file manager\n", 20000);
+            instrument = ConnectionTests.StartConnected(host, new InstrumentOptions { UsbFolder = stick });
         }
 
-        string OpenAgain()
+        /// <summary>Opens the USB file manager from the main menu and waits for the stick's root.</summary>
+        string OpenFileManager()
         {
             host.Do("tap USB file manager");
-            return host.WaitFor("USB: /", 10000);
-        }
-
-        void Connect()
-        {
-            // TODO: through the connection page once the connect job lands.
-            var mvc = typeof(LANDABEX.App).Assembly.GetType("ObleLix.MVC");
-            var f = mvc.GetField("controladorConexion", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            object conexion = null;
-            for (int i = 0; i < 100 && (conexion = f.GetValue(null)) == null; i++) System.Threading.Thread.Sleep(50);
-            var m = conexion.GetType().GetMethod("FuncionArranqueDevice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            Assert.True((bool)m.Invoke(conexion, new object[] { "127.0.0.1" }));
+            return host.WaitFor("label: USB: /\n", 10000);
         }
 
         /// <summary>Waits until the text has left the screen.</summary>
@@ -90,6 +64,13 @@ namespace LANDABEX.Tests
             throw new TimeoutException(text + " still shown:\n" + host.Screen());
         }
 
+        /// <summary>Taps the screen's button once it is enabled (after each listing the path is asked for first).</summary>
+        void Tap(string button)
+        {
+            host.WaitFor("button: " + button + "\n");
+            host.Do("tap " + button);
+        }
+
         /// <summary>Picks the listing row that starts with the name.</summary>
         void Pick(string name)
         {
@@ -101,6 +82,7 @@ namespace LANDABEX.Tests
         [Fact]
         public void Browse_ListsFoldersThenFilesWithSizes()
         {
+            StartConnected();
             OpenFileManager();
 
             string screen = host.WaitFor("row: SUB | <DIR>");
@@ -112,15 +94,16 @@ namespace LANDABEX.Tests
         [Fact]
         public void EnterAndLeaveFolder_ShowsItsPathAndEntries()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: SUB | <DIR>");
 
             Pick("SUB");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("label: USB: /SUB");
             Assert.DoesNotContain("row: B.TXT", host.WaitFor("row: IN.TXT | 6 bytes."));
 
-            host.Do("tap Up");
+            Tap("Up");
             host.WaitFor("row: B.TXT");
             Assert.Contains("label: USB: /\n", host.WaitFor("label: USB: /\n"));
         }
@@ -128,11 +111,12 @@ namespace LANDABEX.Tests
         [Fact]
         public void ReadFile_ArrivesWholeIsShownAndKept()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
             Pick("B.TXT");
-            host.Do("tap Open");
+            Tap("Open");
 
             Assert.Contains("abcdefghijklmnopqrstuvwxyzabcdef", host.WaitFor("File viewer"));
             host.Do("tap Ok");
@@ -143,17 +127,18 @@ namespace LANDABEX.Tests
         [Fact]
         public void ReadEmptyFile_EndsAndTheNextReadStillWorks()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: EMPTY.TXT");
 
             Pick("EMPTY.TXT");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("File viewer");
             host.Do("tap Ok");
             host.WaitFor("EMPTY.TXT: 0 bytes read.");
 
             Pick("B.TXT");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("File viewer");
             host.Do("tap Ok");
             host.WaitFor("B.TXT: 2500 bytes read.");
@@ -163,11 +148,12 @@ namespace LANDABEX.Tests
         public void ExportFile_IsCopiedToTheStick()
         {
             byte[] datos = Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray();
+            StartConnected();
             OpenFileManager();
             File.WriteAllBytes(Path.Combine(UtilPath.FileManagerPath, "C.BIN"), datos);
             host.WaitFor("row: B.TXT");
 
-            host.Do("tap Export");
+            Tap("Export");
             host.WaitFor("Export to the USB stick");
             host.Do("answer C.BIN");
 
@@ -178,10 +164,11 @@ namespace LANDABEX.Tests
         [Fact]
         public void CreateFolder_AppearsInTheListing()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
-            host.Do("tap New folder");
+            Tap("New folder");
             Match entry = Regex.Match(host.WaitFor("Enter new directory name"), @"^(\d+) entry:", RegexOptions.Multiline);
             host.Do("type " + entry.Groups[1].Value + " NEW");
             host.Do("tap Ok");
@@ -193,17 +180,18 @@ namespace LANDABEX.Tests
         [Fact]
         public void Delete_RemovesAFileAndShowsTheInstrumentsRefusal()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
             Pick("SUB");
-            host.Do("tap Delete");
+            Tap("Delete");
             host.WaitFor("Delete SUB from the USB stick?");
             host.Do("answer Yes");
             host.WaitFor("Directory not empty");
 
             Pick("B.TXT");
-            host.Do("tap Delete");
+            Tap("Delete");
             host.WaitFor("Delete B.TXT from the USB stick?");
             host.Do("answer Yes");
 
@@ -214,8 +202,8 @@ namespace LANDABEX.Tests
         [Fact]
         public void NoStick_ShowsTheMessageUntilOneIsPluggedIn()
         {
-            instrument.SetUsbPlugged(false);
             StartConnected();
+            instrument.SetUsbPlugged(false);
 
             host.Do("tap USB file manager");
             Assert.DoesNotContain("row:", host.WaitFor("No USB stick in the instrument."));
@@ -229,12 +217,13 @@ namespace LANDABEX.Tests
         [Fact]
         public void SecondVisit_AfterClosingTheScreen_ListsAgain()
         {
+            StartConnected();
             OpenFileManager();
             host.WaitFor("row: B.TXT");
             host.Do("tap Close");
             host.WaitFor("(MainForm)");
 
-            OpenAgain();
+            OpenFileManager();
             host.WaitFor("row: B.TXT");
         }
     }
