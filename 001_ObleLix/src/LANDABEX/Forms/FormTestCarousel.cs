@@ -1,6 +1,6 @@
 using ObleLix.clases.Utils;
 using ObleLix.Controles;
-using ObleLix.MVC;
+using static ObleLix.MVC;
 using Xamarin.Forms;
 using Android.Print;
 using System;

@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 
 using LANDABEX.classes.IOChannel;
-using VBDataStruct.HAD_CON_GEN;
+using static VBDataStruct.HAD_CON_GEN;
 using ObleLix.clases.Utils;
 using LANDABEX.dataBase;
 using static LANDABEX.classes.IOChannel.IO_Landabex;
-using SQLite;
 using LANDABEX.classes.Sectorviewer;
 
 

@@ -67,6 +67,9 @@ namespace LANDABEX.classes.IOChannel
             Ensayo.Rcnt1 = FormatoResistencia(resistencias[0]);
             Ensayo.Rcnt2 = FormatoResistencia(resistencias[1]);
             Ensayo.Rcnt3 = FormatoResistencia(resistencias[2]);
+            // A test with results has its viewer, as a stored test shown has: the test page then
+            // enables its report (pdf) button again.
+            SectorviewerOwner = GetdataFromTestReceived(_settings, true).Result;
             return true;
         }
 
