@@ -24,6 +24,8 @@ namespace LANDABEX.Tests
         {
             Directory.CreateDirectory(storage);
             Environment.SetEnvironmentVariable("LANDABEX_HOST_STORAGE", storage);
+            // A new process: no test run left holding the pages' close lock.
+            ObleLix.clases.StatusLANDABEX.CloseWindowLocked = false;
         }
 
         public void Dispose()

@@ -80,14 +80,21 @@ namespace LANDABEX.Controladores.Test
 
         /// <summary>
         /// A file test as the database keeps a test received from the instrument: the settings
-        /// with their indexes from 0 (TestSettings.CopyFrom; the file numbers them from 1), the
-        /// contact states (buffer 0, one byte per sample) and the coil currents (buffer 3: trip
-        /// then close, 2000 samples each of two bytes, low bits first) of the decoded record.
+        /// with their indexes from 0 (TestSettings.CopyFrom; the file numbers them from 1) and the
+        /// calibration of the file's EEPROM, the contact states (buffer 0, one byte per sample)
+        /// and the coil currents (buffer 3: trip then close, 2000 samples each of two bytes, low
+        /// bits first) of the decoded record.
         /// </summary>
         internal Ensayo_extended EnsayoParaBD(Ensayo_extended _ensayo)
         {
             TestSettings settings = new TestSettings();
             settings.CopyFrom(_ensayo.Ensayo);
+            if (iochannel.File_ebd.EEPromLoaded)
+            {
+                settings.CalibracionVRef = iochannel.File_ebd.eeprom.GVref;
+                settings.CalibracionITrip = iochannel.File_ebd.eeprom.GITrip;
+                settings.CalibracionIClose = iochannel.File_ebd.eeprom.GIClose;
+            }
             Ensayo_extended ensayo = new Ensayo_extended(settings);
             ensayo.Model = _ensayo.Model;
             ensayo.TypeTest = 0;
