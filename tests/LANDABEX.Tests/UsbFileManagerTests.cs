@@ -32,8 +32,9 @@ namespace LANDABEX.Tests
 
         public void Dispose()
         {
-            // Leaving the screen ends its USB session, as a user going home does.
-            host.Do("tap home");
+            // Leaving the screen ends its USB session, as a user closing it does.
+            if (!host.Screen().Contains("(FormUSBFileManager)")) host.Do("tap home");
+            host.Do("tap Close");
             ConnectionTests.Stop(host, instrument);
             try { Directory.Delete(stick, true); } catch (IOException) { }
         }
@@ -61,6 +62,13 @@ namespace LANDABEX.Tests
                 System.Threading.Thread.Sleep(50);
             }
             throw new TimeoutException(text + " still shown:\n" + host.Screen());
+        }
+
+        /// <summary>Taps the screen's button once it is enabled (after each listing the path is asked for first).</summary>
+        void Tap(string button)
+        {
+            host.WaitFor("button: " + button + "\n");
+            host.Do("tap " + button);
         }
 
         /// <summary>Picks the listing row that starts with the name.</summary>
@@ -91,11 +99,11 @@ namespace LANDABEX.Tests
             host.WaitFor("row: SUB | <DIR>");
 
             Pick("SUB");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("label: USB: /SUB");
             Assert.DoesNotContain("row: B.TXT", host.WaitFor("row: IN.TXT | 6 bytes."));
 
-            host.Do("tap Up");
+            Tap("Up");
             host.WaitFor("row: B.TXT");
             Assert.Contains("label: USB: /\n", host.WaitFor("label: USB: /\n"));
         }
@@ -108,7 +116,7 @@ namespace LANDABEX.Tests
             host.WaitFor("row: B.TXT");
 
             Pick("B.TXT");
-            host.Do("tap Open");
+            Tap("Open");
 
             Assert.Contains("abcdefghijklmnopqrstuvwxyzabcdef", host.WaitFor("File viewer"));
             host.Do("tap Ok");
@@ -124,13 +132,13 @@ namespace LANDABEX.Tests
             host.WaitFor("row: EMPTY.TXT");
 
             Pick("EMPTY.TXT");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("File viewer");
             host.Do("tap Ok");
             host.WaitFor("EMPTY.TXT: 0 bytes read.");
 
             Pick("B.TXT");
-            host.Do("tap Open");
+            Tap("Open");
             host.WaitFor("File viewer");
             host.Do("tap Ok");
             host.WaitFor("B.TXT: 2500 bytes read.");
@@ -145,7 +153,7 @@ namespace LANDABEX.Tests
             File.WriteAllBytes(Path.Combine(UtilPath.FileManagerPath, "C.BIN"), datos);
             host.WaitFor("row: B.TXT");
 
-            host.Do("tap Export");
+            Tap("Export");
             host.WaitFor("Export to the USB stick");
             host.Do("answer C.BIN");
 
@@ -160,7 +168,7 @@ namespace LANDABEX.Tests
             OpenFileManager();
             host.WaitFor("row: B.TXT");
 
-            host.Do("tap New folder");
+            Tap("New folder");
             Match entry = Regex.Match(host.WaitFor("Enter new directory name"), @"^(\d+) entry:", RegexOptions.Multiline);
             host.Do("type " + entry.Groups[1].Value + " NEW");
             host.Do("tap Ok");
@@ -177,13 +185,13 @@ namespace LANDABEX.Tests
             host.WaitFor("row: B.TXT");
 
             Pick("SUB");
-            host.Do("tap Delete");
+            Tap("Delete");
             host.WaitFor("Delete SUB from the USB stick?");
             host.Do("answer Yes");
             host.WaitFor("Directory not empty");
 
             Pick("B.TXT");
-            host.Do("tap Delete");
+            Tap("Delete");
             host.WaitFor("Delete B.TXT from the USB stick?");
             host.Do("answer Yes");
 
