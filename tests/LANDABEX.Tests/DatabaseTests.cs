@@ -346,6 +346,15 @@ namespace LANDABEX.Tests
             host.WaitFor("(FormResistanceTestRun)");
             screen = host.WaitFor("R1: 85.0");
             Assert.Contains("R2: 92.0", screen);
+
+            // Home leaves the page without its Close button; a second Show opens it all the same.
+            host.Do("tap home");
+            host.Do("tap Databases");
+            host.Do("tap Stored tests");
+            screen = host.WaitFor("(FormLoadedtestList)");
+            host.Do("pick " + Num(screen, "row: "));
+            host.Do("tap Show");
+            host.WaitFor("R1: 85.0");
         }
 
         [Fact]

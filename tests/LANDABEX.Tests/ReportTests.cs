@@ -109,6 +109,7 @@ namespace LANDABEX.Tests
             string report = ShowReport();
 
             Assert.Contains("RESISTANCE TEST", report);
+            Assert.Contains("CYMEVIA-700-TR", report);
             AssertResistances(report);
         }
 

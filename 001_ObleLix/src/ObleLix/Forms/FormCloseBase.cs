@@ -1,3 +1,4 @@
+using System.Linq;
 using ObleLix.clases.Utils;
 using ObleLix.Controles;
 using LANDABEX.clases.Traduccion;
@@ -84,10 +85,35 @@ namespace ObleLix.Forms
         /// </summary>
         private async void Bacept_Clicked(object sender, System.EventArgs e)
         {
+            closed = true;
             FirePushedAcceptButton?.Invoke();
             FireEventClosingPage?.Invoke();
             await Navigation.PopAsync();
             FireFormClosed?.Invoke();
+        }
+
+        bool closed;
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            closed = false;
+        }
+
+        /// <summary>
+        /// Home pops the page to the root without its Close button: once it is off the stacks,
+        /// it is told and closed all the same.
+        /// </summary>
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            INavigation nav = LANDABEX.App.Instance.MDPage.Navigation;
+            if (!closed && !nav.NavigationStack.Contains(this) && !nav.ModalStack.Contains(this))
+            {
+                closed = true;
+                FireEventClosingPage?.Invoke();
+                FireFormClosed?.Invoke();
+            }
         }
     }
 }

@@ -223,6 +223,8 @@ namespace LANDABEX.Controladores.Test
                 // Stored as short strings in the current culture's format.
                 ensayo_ejecutado.Ensayo.Fecha = DateTime.Now.ToShortDateString();
                 ensayo_ejecutado.Ensayo.Hora = DateTime.Now.ToShortTimeString();
+                // Made on the connected instrument: its model byte (7, 6) as the test's model (700, 600).
+                ensayo_ejecutado.Model = (ushort)((int)Seltetec.Versiones_hardware.Model_device * 100);
                 // Not awaited, so this method returns before the results are shown.
                 funcTimer(errors);
             }

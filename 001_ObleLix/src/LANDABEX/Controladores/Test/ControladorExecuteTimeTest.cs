@@ -295,6 +295,8 @@ namespace LANDABEX.Controladores.Test
                 SetIsReadyToSave(true);
                 ensayo_ejecutado.Ensayo.Fecha = DateTime.Now.ToShortDateString();
                 ensayo_ejecutado.Ensayo.Hora = DateTime.Now.ToShortTimeString();
+                // Made on the connected instrument: its model byte (7, 6) as the test's model (700, 600).
+                ensayo_ejecutado.Model = (ushort)((int)Seltetec.Versiones_hardware.Model_device * 100);
                 Xamarin.Forms.Device.BeginInvokeOnMainThread(new Action(async () =>
                 {
                     await FuncShowResults(errors);
