@@ -23,6 +23,9 @@ namespace AndroidHost
             host.Exited += reason => Console.WriteLine("exited: " + reason);
             host.Run(input.Start);
             Console.Out.Flush();
+            // The process ends with its UI loop, as a device ends the app's process, whatever
+            // threads the app left running (its connection's, after quit).
+            Environment.Exit(0);
             return 0;
         }
     }

@@ -195,9 +195,7 @@ namespace LANDABEX.Tests
             host.Do("pick " + Num(screen, "North"));
             host.Do("tap Show");
 
-            screen = host.WaitFor("(FormShowTestLoaded)");
-            host.Do("wait 500");
-            host.Do("tap " + Num(host.Screen(), "button: menu24.png"));
+            host.WaitFor("(FormShowTestLoaded)");
             screen = host.WaitFor("Results:");
             Assert.Contains("Main 1: C 49.9 ms", screen);
             Assert.Contains("Aux 1: C 49.9 ms", screen);

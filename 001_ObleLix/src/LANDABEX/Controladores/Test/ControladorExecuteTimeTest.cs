@@ -109,8 +109,6 @@ namespace LANDABEX.Controladores.Test
 
             ensayo_ejecutado = _ensayo;
             form.IsRefreshPlotEnabledAtLoading = true;
-            // Not running: the results, zoom and report buttons of the decoded test are enabled.
-            BlockScreen(false);
             return true;
         }
 
@@ -158,7 +156,8 @@ namespace LANDABEX.Controladores.Test
         }
 
         /// <summary>
-        /// A stored test is drawn once, when its page first appears.
+        /// A stored test is drawn once, when its page first appears; not running, its results, zoom
+        /// and report buttons are enabled and its results panel opens, as after a run.
         /// </summary>
         private void Form_Appearing(object sender, EventArgs e)
         {
@@ -166,6 +165,8 @@ namespace LANDABEX.Controladores.Test
             {
                 form.IsRefreshPlotEnabledAtLoading = false;
                 PintaResultados();
+                BlockScreen(false);
+                BShowDataResults_Clicked(this, EventArgs.Empty);
             }
         }
 
