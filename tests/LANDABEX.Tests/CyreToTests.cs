@@ -43,6 +43,8 @@ namespace LANDABEX.Tests
             Environment.SetEnvironmentVariable("LANDABEX_DEVICE_IP", "127.0.0.1");
             Environment.SetEnvironmentVariable("LANDABEX_PING_HOST", "127.0.0.1");
             Environment.SetEnvironmentVariable("LANDABEX_LICENCE_URL", Licence.Url);
+            // The app's own files (its start sets its root in here), and those of 002 before it.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
             UtilPath.setPathRoot(folder);
         }
 

@@ -49,14 +49,18 @@ namespace LANDABEX.Tests
         }
 
         [Fact]
-        public void Maintenance_OpensWithItsButtons_ImportDatabaseMovesTheOldFolderOnes()
+        public void Maintenance_OpensWithItsButtons_ImportDatabaseMovesTheOldModelFoldersOnes()
         {
-            // The old folders are the device folder named for the 600 and 700 models.
-            string root = Path.Combine(Path.GetTempPath(), "landabex-i12-" + Environment.ProcessId, "CYMEVIA-X00-TX");
-            string old = Path.Combine(root.Replace("CYMEVIA-X00-TX", "CYMEVIA-600-T"), "Database");
-            Directory.CreateDirectory(old);
-            File.WriteAllText(Path.Combine(old, "plant.dbx"), "db");
-            UtilPath.setPathRoot(root);
+            // The app keeps its files in the PriviVo folder named for the device; the 600 and 700
+            // folders beside it hold the databases of older versions.
+            string privivo = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PriviVo");
+            string old600 = Path.Combine(privivo, "CYMEVIA-600-T", "Database");
+            string old700 = Path.Combine(privivo, "CYMEVIA-700-TR", "Database");
+            string current = Path.Combine(privivo, "CYMEVIA-X00-TX", "Database");
+            Directory.CreateDirectory(old600);
+            Directory.CreateDirectory(old700);
+            File.WriteAllText(Path.Combine(old600, "plant.dbx"), "db");
+            File.WriteAllText(Path.Combine(old700, "yard.dbx"), "db");
             try
             {
                 string screen = OpenMaintenance();
@@ -67,13 +71,23 @@ namespace LANDABEX.Tests
                 host.Do("tap Import database to local site");
 
                 host.WaitFor("Databases moved to the local site.");
-                Assert.True(File.Exists(Path.Combine(root, "Database", "plant.dbx")));
-                Assert.False(File.Exists(Path.Combine(old, "plant.dbx")));
+                Assert.True(File.Exists(Path.Combine(current, "plant.dbx")));
+                Assert.True(File.Exists(Path.Combine(current, "yard.dbx")));
+                Assert.False(File.Exists(Path.Combine(old600, "plant.dbx")));
+                Assert.False(File.Exists(Path.Combine(old700, "yard.dbx")));
+
+                host.Do("tap home");
+                host.Do("tap Databases");
+                host.WaitFor("(FormDBmanagement)");
+                host.Do("tap Open database");
+                screen = host.WaitFor("popup: Select database");
+                Assert.Contains("row: plant.dbx", screen);
+                Assert.Contains("row: yard.dbx", screen);
             }
             finally
             {
-                UtilPath.setPathRoot(Path.Combine(Path.GetTempPath(), "landabex-tests-" + Environment.ProcessId));
-                Directory.Delete(Path.GetDirectoryName(root), true);
+                File.Delete(Path.Combine(current, "plant.dbx"));
+                File.Delete(Path.Combine(current, "yard.dbx"));
             }
         }
 

@@ -46,6 +46,9 @@ namespace LANDABEX
         /// </summary>
         public void StartApp()
         {
+            // Every folder lies under the one named for the device; the databases of the older
+            // 600 and 700 folders beside it are moved into it (ControladorDBManagement).
+            UtilPath.setPathRoot(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "PriviVo", StatusLANDABEX.DEVICE_NAME_DEFAULT));
             UtilPath.crear_arbol_directorios(false);
             // The first read of CYMEVIADevice creates the one device object.
             CYMEVIA700Device device = CYMEVIA700Core.CYMEVIADevice;
