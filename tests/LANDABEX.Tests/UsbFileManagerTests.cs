@@ -102,6 +102,9 @@ namespace LANDABEX.Tests
             Tap("Open");
             host.WaitFor("label: USB: /SUB");
             Assert.DoesNotContain("row: B.TXT", host.WaitFor("row: IN.TXT | 6 bytes."));
+            // The new listing starts with nothing selected.
+            Tap("Open");
+            host.WaitFor("Select a file or folder.");
 
             Tap("Up");
             host.WaitFor("row: B.TXT");

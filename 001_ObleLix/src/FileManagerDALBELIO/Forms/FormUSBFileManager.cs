@@ -150,6 +150,8 @@ namespace FileManagerDALBELIO.Forms
                 List<USBFileInfo> entradas = new List<USBFileInfo>(FilesManager.Directories);
                 entradas.AddRange(FilesManager.Files);
                 lista.ItemsSource = entradas;
+                // A new listing starts with nothing selected.
+                lista.SelectedItem = null;
                 // Its answer and a file's share one record type (02): nothing else is asked until the path is in.
                 Botones(false);
                 usb.EnviarPeticionDirectorioActual();
