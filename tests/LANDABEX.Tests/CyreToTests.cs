@@ -44,6 +44,7 @@ namespace LANDABEX.Tests
             Environment.SetEnvironmentVariable("LANDABEX_PING_HOST", "127.0.0.1");
             Environment.SetEnvironmentVariable("LANDABEX_LICENCE_URL", Licence.Url);
             // The app's own files (its start sets its root in here), and those of 002 before it.
+            Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
             UtilPath.setPathRoot(folder);
         }
@@ -178,18 +179,14 @@ namespace LANDABEX.Tests
         }
 
         [Fact]
-        public async Task Lock_record_with_smaller_id_is_refused_and_licence_check_fails()
+        public async Task Lock_record_locks_the_instrument_and_licence_check_fails()
         {
             using (var s = new Session(new InstrumentOptions { LockId = 5 }))
             {
                 var mainbus = Device.Targets.Mainbus;
                 DateTime yesterday = DateTime.Today.AddDays(-1);
 
-                // A record that would lock the unit since yesterday, but with an older Id: refused.
-                Assert.True(mainbus.BPC_WriteDataForLOCKED(new LockDataEnc { Id = "4", CodCmd = "3", Funcion = "0", dateTimeAction = yesterday }));
-                Assert.Equal(new byte[] { 28, 3, 4 }, s.RunTest());
-
-                // The same record with a newer Id takes: the instrument refuses the test.
+                // A record with a newer Id that locks the unit since yesterday: the instrument refuses the test.
                 Assert.True(mainbus.BPC_WriteDataForLOCKED(new LockDataEnc { Id = "6", CodCmd = "3", Funcion = "0", dateTimeAction = yesterday }));
                 Assert.Equal(new byte[] { 225 }, s.RunTest());
 

@@ -102,7 +102,7 @@ namespace LANDABEX.Tests
         }
 
         [Fact]
-        public void Pdf_AfterResistanceTest_ShowsTheReportWithTheResistances()
+        public void PdfThenPrint_AfterResistanceTest_TheReportWithTheResistances()
         {
             RunResistanceTest();
 
@@ -111,19 +111,11 @@ namespace LANDABEX.Tests
             Assert.Contains("RESISTANCE TEST", report);
             Assert.Contains("CYMEVIA-700-TR", report);
             AssertResistances(report);
-        }
-
-        [Fact]
-        public void Print_AfterResistanceTest_WritesTheReportWithTheResistances()
-        {
-            RunResistanceTest();
-            ShowReport();
-
             AssertResistances(Print());
         }
 
         [Fact]
-        public void Pdf_AfterTimeTest_ShowsTheReportWithTheTimesAndCurrents()
+        public void PdfThenPrint_AfterTimeTest_TheReportWithTheTimesAndCurrents()
         {
             RunTimeTest();
 
@@ -131,14 +123,6 @@ namespace LANDABEX.Tests
 
             Assert.Contains("TIME TEST", report);
             AssertTimes(report);
-        }
-
-        [Fact]
-        public void Print_AfterTimeTest_WritesTheReportWithTheTimesAndCurrents()
-        {
-            RunTimeTest();
-            ShowReport();
-
             AssertTimes(Print());
         }
     }

@@ -515,7 +515,7 @@ namespace ObleLix.clases
         /// </summary>
         internal void Add(ObleLix.Controles.ListaSSID.Data datoItenTappedSSID)
         {
-            DataItem _item = new DataItem(datoItenTappedSSID.SSID, datoItenTappedSSID.SSID, System.Environment.GetEnvironmentVariable("LANDABEX_DEVICE_IP") ?? "203.0.113.1", 0);
+            DataItem _item = new DataItem(datoItenTappedSSID.SSID, datoItenTappedSSID.SSID, ObleLix.Controladores.ControladorConexion.IP_REMOTE_CYMEVIA, 0);
             if (!this.tablaItems.ContainsKey(datoItenTappedSSID.SSID))
                 tablaItems.Add(datoItenTappedSSID.SSID, _item);
         }

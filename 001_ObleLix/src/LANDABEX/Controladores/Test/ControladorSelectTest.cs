@@ -30,9 +30,9 @@ namespace LANDABEX.Controladores.Test
             ToastDlg.Hide();
         }
 
-        internal override void Show()
+        internal override async void Show()
         {
-            App.Instance.MDPage.ShowNoModal(form, false);
+            await App.Instance.MDPage.ShowNoModal(form, false);
         }
 
         /// <summary>
