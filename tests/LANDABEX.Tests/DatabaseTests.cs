@@ -83,6 +83,18 @@ namespace LANDABEX.Tests
             host.WaitFor("button: Execute test\n");
         }
 
+        /// <summary>From any page: home, Databases, Stored tests, then Show on the first row that
+        /// holds the text.</summary>
+        void ShowStored(string row)
+        {
+            host.Do("tap home");
+            host.Do("tap Databases");
+            host.WaitFor("(FormDBmanagement)");
+            host.Do("tap Stored tests");
+            host.Do("pick " + Num(host.WaitFor("(FormLoadedtestList)"), row));
+            host.Do("tap Show");
+        }
+
         void Create(string name)
         {
             host.Do("tap New database");
@@ -296,13 +308,7 @@ namespace LANDABEX.Tests
             host.WaitFor("toast: Test saved!.");
             host.Do("tap Exit");
             host.WaitFor("(FormSelectTestToRun)");
-            host.Do("tap home");
-            host.Do("tap Databases");
-            host.WaitFor("(FormDBmanagement)");
-            host.Do("tap Stored tests");
-            screen = host.WaitFor("(FormLoadedtestList)");
-            host.Do("pick " + Num(screen, "row: South"));
-            host.Do("tap Show");
+            ShowStored("row: South");
 
             host.WaitFor("TIME Test.  (FormTimeTestRun)", 15000);
             // Its results panel opens with the stored times, and results and zoom are enabled.
@@ -351,12 +357,7 @@ namespace LANDABEX.Tests
             Assert.Contains("R2: 92.0", screen);
 
             // Home leaves the page without its Close button; a second Show opens it all the same.
-            host.Do("tap home");
-            host.Do("tap Databases");
-            host.Do("tap Stored tests");
-            screen = host.WaitFor("(FormLoadedtestList)");
-            host.Do("pick " + Num(screen, "row: "));
-            host.Do("tap Show");
+            ShowStored("row: ");
             host.WaitFor("R1: 85.0");
         }
 
