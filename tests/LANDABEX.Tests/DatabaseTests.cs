@@ -311,8 +311,11 @@ namespace LANDABEX.Tests
             ShowStored("row: South");
 
             host.WaitFor("TIME Test.  (FormTimeTestRun)", 15000);
-            // Its results panel opens with the stored times, and results and zoom are enabled.
-            screen = host.WaitFor("label: Main 1: O 30.0 ms C 355.0 ms O 630.0 ms\n");
+            // Its results panel opens with the stored times, and results and zoom are enabled (the
+            // page unblocks on the UI loop, after the panel is drawn).
+            host.WaitFor("label: Main 1: O 30.0 ms C 355.0 ms O 630.0 ms\n");
+            screen = host.WaitFor("button: zoomAll\n");
+            Assert.Contains("label: Main 1: O 30.0 ms C 355.0 ms O 630.0 ms\n", screen);
             Assert.Contains("plot: Coil currents (2 series, 1598 points) [Ic: 799, min -0.35, max 5.02] [Io: 799, min -0.27, max 4.01]", screen);
             Assert.Contains("plot: Contacts (5 series, 40 points) [Main 1: 8, min 12.00, max 14.00]", screen);
             Assert.DoesNotContain("menu24.png (disabled)", screen);
