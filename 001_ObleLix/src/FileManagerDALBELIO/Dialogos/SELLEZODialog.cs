@@ -20,6 +20,7 @@ namespace FileManagerDALBELIO.Dialogos
 
             var tcs = new TaskCompletionSource<string>();
 
+            var closing = false;
             var lblTitle = new Label { Text = "Create DIRECTORY.", HorizontalOptions = LayoutOptions.Center, FontAttributes = FontAttributes.Bold };
             var lblName = new Label { Text = "Enter new directory name:" };
             var txtInput = new Entry { Text = "" };
@@ -36,6 +37,8 @@ namespace FileManagerDALBELIO.Dialogos
                 // The entry starts as an empty string, so Ok with nothing typed returns "" and
                 // null still means Cancel.
                 var result = txtInput.Text;
+                if (closing) return;
+                closing = true;
                 // Pop before completing the task, so an awaiting caller resumes with the dialog
                 // already gone and can push its own page.
                 await navigation.PopModalAsync();
@@ -50,6 +53,8 @@ namespace FileManagerDALBELIO.Dialogos
             };
             btnCancel.Clicked += async (s, e) =>
             {
+                if (closing) return;
+                closing = true;
                 await navigation.PopModalAsync();
                 tcs.SetResult(null);
             };
@@ -96,6 +101,7 @@ namespace FileManagerDALBELIO.Dialogos
 
             var tcs = new TaskCompletionSource<string>();
 
+            var closing = false;
             var lblTitle = new Label { Text = _title, HorizontalOptions = LayoutOptions.Center, FontAttributes = FontAttributes.Bold };
             var lblName = new Label { Text = _text };
             var txtInput = new Entry { Text = "" };
@@ -110,6 +116,8 @@ namespace FileManagerDALBELIO.Dialogos
             {
 
                 var result = txtInput.Text;
+                if (closing) return;
+                closing = true;
                 await navigation.PopModalAsync();
                 tcs.SetResult(result);
             };
@@ -122,6 +130,8 @@ namespace FileManagerDALBELIO.Dialogos
             };
             btnCancel.Clicked += async (s, e) =>
             {
+                if (closing) return;
+                closing = true;
                 await navigation.PopModalAsync();
                 tcs.SetResult(null);
             };
@@ -163,6 +173,7 @@ namespace FileManagerDALBELIO.Dialogos
         public static Task<bool> EditorBox(INavigation navigation, string _textfile)
         {
             var tcs = new TaskCompletionSource<bool>();
+            var closing = false;
 
             var listitemMOD = new List<string>();
 
@@ -189,6 +200,8 @@ namespace FileManagerDALBELIO.Dialogos
             };
             btnOk.Clicked += async (s, e) =>
             {
+                if (closing) return;
+                closing = true;
                 await navigation.PopModalAsync();
                 tcs.SetResult(true);
             };
@@ -201,6 +214,8 @@ namespace FileManagerDALBELIO.Dialogos
             };
             btnCancel.Clicked += async (s, e) =>
             {
+                if (closing) return;
+                closing = true;
                 await navigation.PopModalAsync();
                 tcs.SetResult(false);
             };
