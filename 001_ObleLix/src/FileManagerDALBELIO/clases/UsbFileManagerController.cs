@@ -507,7 +507,7 @@ namespace FileManagerDALBELIO.clases
                                 }
                                 else
                                 {
-                                    this.filemanager.EnviarPeticionListadoFicheros();//Pedimos el listado de ficheros del dispositivo.
+                                    Device.BeginInvokeOnMainThread(() => this.filemanager.EnviarPeticionListadoFicheros());//Pedimos el listado de ficheros del dispositivo.
                                 }
                                 break;
                         }
