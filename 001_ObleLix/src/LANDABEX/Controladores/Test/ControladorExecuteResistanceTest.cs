@@ -262,6 +262,7 @@ namespace LANDABEX.Controladores.Test
 
                     if (!ok)
                     {
+                        errors.setErrorCode(-1);
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(new Action(async () =>
                         {
                             ObleLix.Forms.MessageShow.MsgBox.MessageShow(false);
@@ -277,6 +278,7 @@ namespace LANDABEX.Controladores.Test
                 }
                 else
                 {
+                    errors.setErrorCode(-1);
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(new Action(async () =>
                     {
                         ObleLix.Forms.MessageShow.MsgBox.MessageShow(false);
