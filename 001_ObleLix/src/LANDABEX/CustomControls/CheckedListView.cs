@@ -108,7 +108,7 @@ namespace LANDABEX.CustomControls
 
                 List<Java.IO.File> innerList = new List<Java.IO.File>();
                 List<Java.IO.File> dirList = new List<Java.IO.File>();
-                var filesAndDirs = path.ListFiles();
+                var filesAndDirs = path.ListFiles() ?? new Java.IO.File[0];
                 foreach (Java.IO.File file in filesAndDirs)
                 {
                     // Unreadable folders are left out. Files are kept whether or not they can be
