@@ -48,6 +48,7 @@ namespace LANDABEX.CustomControls
             {
                 IsChecked = false
             };
+            checkbox.CheckedChanged += Checkbox_CheckedChanged;
 
             // The text is both bound here and set by hand in OnBindingContextChanged.
             text.SetBinding(Label.TextProperty, "filename");
@@ -71,6 +72,8 @@ namespace LANDABEX.CustomControls
             if (this.Id != _element.Id && checkbox.IsChecked)
             {
                 checkbox.IsChecked = false;
+                if (BindingContext is DataFile data)
+                    data.IsChecked = false;
             }
         }
 
@@ -109,7 +112,13 @@ namespace LANDABEX.CustomControls
             var data = BindingContext as DataFile;
             if (data != null && !data.IsDir)
             {
+                bool changed = data.IsChecked != checkbox.IsChecked;
                 data.IsChecked = checkbox.IsChecked;
+                if (changed && checkbox.IsChecked && OneSelection)
+                    FireEventChangedSelected?.Invoke(this);
+                // The owning list enables its accept button from its own event, as for a tap on the row.
+                if (changed && Parent is CheckedListView list)
+                    list.setFireEventChangedSelected(this);
             }
         }
 
@@ -125,6 +134,7 @@ namespace LANDABEX.CustomControls
                 // Folder rows hide and disable the checkbox, so only files can carry a tick.
                 checkbox.IsVisible = !elem.IsDir;
                 checkbox.IsEnabled = !elem.IsDir;
+                checkbox.IsChecked = elem.IsChecked;
             }
             this.elem = elem;
         }
