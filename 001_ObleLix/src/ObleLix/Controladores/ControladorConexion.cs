@@ -548,7 +548,7 @@ namespace ObleLix.Controladores
                         // 300 ms, so it gives up after about 3 s.
                         while (reintentarConexionSSID && contadorReintentos < 10)
                         {
-                            Task.Delay(300).Wait();
+                            await Task.Delay(300);
                             if (IsConnectedTonewSSID(_ssid_temp))
                             {
                                 ret = datoItenTappedSSID.SSID;
