@@ -170,8 +170,8 @@ namespace ObleLix.Controles
 
         /// <summary>
         /// Disabling appends U+0336 after every character, so "AB" becomes four characters.
-        /// Enabling restores font and colour but keeps the marks, and disabling twice adds a second
-        /// set. A null Text throws in the loop.
+        /// Enabling restores font and colour and removes the marks, and disabling twice does not add
+        /// a second set. A null Text throws when disabling.
         /// </summary>
         internal void SetEnabled(bool _enabled)
         {
@@ -180,12 +180,13 @@ namespace ObleLix.Controles
             {
                 text.FontAttributes = FontAttributes.Italic;
                 text.TextColor = Color.Gainsboro;
-                text.Text = ConvertToStrikethrough(text.Text);
+                text.Text = ConvertToStrikethrough(text.Text.Replace("\u0336", ""));
             }
             else
             {
                 text.FontAttributes = FontAttributes.Bold;
                 text.TextColor = Color.Black;
+                text.Text = text.Text?.Replace("\u0336", "");
             }
         }
         protected string ConvertToStrikethrough(string stringToChange)
