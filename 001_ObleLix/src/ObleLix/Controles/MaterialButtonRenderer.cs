@@ -91,6 +91,7 @@ namespace ObleLix.controles
 
         private void Control_Touch(object sender, View.TouchEventArgs e)
         {
+            e.Handled = false;
             switch (e.Event.Action)
             {
                 case MotionEventActions.Down:
