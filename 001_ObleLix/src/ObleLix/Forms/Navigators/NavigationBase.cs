@@ -24,6 +24,7 @@ namespace ObleLix.Forms.Navigators
         {
             this.form = _form;
 
+            CreateViewForBar();
             createItems();
         }
 
