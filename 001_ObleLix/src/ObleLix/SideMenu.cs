@@ -1,3 +1,4 @@
+using System;
 using ObleLix.clases.Utils;
 using Xamarin.Forms;
 using System.Threading.Tasks;
@@ -74,9 +75,9 @@ namespace ObleLix
                 {
                     NumberOfTapsRequired = 1
                 };
-                // A tap on the overlay completes the task with 0. A second tap before Close throws
-                // in the same way.
-                gesture.Tapped += (s, e) => { tcs.SetResult(0); };
+                // A tap on the overlay completes the task with 0. Further taps before Close are
+                // ignored.
+                gesture.Tapped += (s, e) => { tcs.TrySetResult(0); };
                 // The 30-unit left padding leaves a strip of the overlay that the content does not
                 // cover.
                 frame = new Frame
@@ -93,7 +94,7 @@ namespace ObleLix
                     innerCon.BackgroundColor = Color.Black.MultiplyAlpha(0.2);
                 frame.Content = innerCon;
                 // Spans every column and row so the overlay covers the whole parent grid.
-                parent_.Children.Add(frame, 0, parent_.ColumnDefinitions.Count, 0, parent_.RowDefinitions.Count);
+                parent_.Children.Add(frame, 0, Math.Max(1, parent_.ColumnDefinitions.Count), 0, Math.Max(1, parent_.RowDefinitions.Count));
 
                 FireEventOpen?.Invoke();
             }
@@ -116,7 +117,7 @@ namespace ObleLix
                 {
                     NumberOfTapsRequired = 1
                 };
-                gesture.Tapped += (s, e) => { tcs.SetResult(0); };
+                gesture.Tapped += (s, e) => { tcs.TrySetResult(0); };
                 frame = new Frame
                 {
                     BackgroundColor = Color.Black.MultiplyAlpha(0.0006),
@@ -129,7 +130,7 @@ namespace ObleLix
                 if (!opacitySet)
                     innerCon.BackgroundColor = Color.Black.MultiplyAlpha(0.2);
                 frame.Content = innerCon;
-                parent_.Children.Add(frame, 0, parent_.ColumnDefinitions.Count, 0, parent_.RowDefinitions.Count);
+                parent_.Children.Add(frame, 0, Math.Max(1, parent_.ColumnDefinitions.Count), 0, Math.Max(1, parent_.RowDefinitions.Count));
 
                 FireEventOpen?.Invoke();
             }
