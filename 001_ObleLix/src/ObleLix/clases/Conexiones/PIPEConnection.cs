@@ -48,6 +48,10 @@ namespace ObleLix.clases.Conexiones
               port_comm.setParams();
               bufferRecieved.Clear();
               status_ = OpenComm(true);
+              if (!status_)
+              {
+                  status = STATUS_CONNECTION.Stopped;
+              }
           }
           catch
           {
