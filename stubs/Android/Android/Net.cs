@@ -123,6 +123,8 @@ namespace Android.Net.Wifi
     {
         public string Ssid { get; set; }
         public string PreSharedKey { get; set; }
+        public IList<string> WepKeys { get; set; }
+        public int WepTxKeyIndex { get; set; }
         public int NetworkId { get; set; } = -1;
         public int Priority { get; set; }
         public WifiStatus StatusField { get; set; }

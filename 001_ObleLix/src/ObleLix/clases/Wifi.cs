@@ -267,8 +267,19 @@ namespace ObleLix.clases
                 conf.AllowedPairwiseCiphers.Clear();
                 conf.AllowedAuthAlgorithms.Clear();
 
-                // Only code 2 sets key management and a key; for 0 and 1 both stay empty.
-                if (seguridad == 2)
+                // Code 1 sets WEP with the key in slot 0 and code 2 sets WPA with a key; for 0 both stay empty.
+                if (seguridad == 1)
+                {
+                    conf.AllowedKeyManagement.Set((int)KeyManagementType.None);
+                    conf.AllowedAuthAlgorithms.Set((int)AuthAlgorithmType.Open);
+                    conf.AllowedAuthAlgorithms.Set((int)AuthAlgorithmType.Shared);
+                    conf.AllowedGroupCiphers.Set((int)GroupCipherType.Wep40);
+                    conf.AllowedGroupCiphers.Set((int)GroupCipherType.Wep104);
+
+                    conf.WepKeys = new string[] { $"\"{passphrasse}\"", null, null, null };
+                    conf.WepTxKeyIndex = 0;
+                }
+                else if (seguridad == 2)
                 {
                     conf.AllowedProtocols.Set((int)ProtocolType.Rsn);
                     conf.AllowedProtocols.Set((int)ProtocolType.Wpa);
