@@ -159,9 +159,9 @@ namespace PrilaFen.FileManager
         
         private void SelectDir_Click(object sender, EventArgs e)
         {
-            // Confirms the folder being browsed, not the selected row; a row only needs to be
+            // Confirms the folder being browsed, not the selected row; no row needs to be
             // selected for the check to pass.
-            if (list.SelectedItemPosition >= 0 && currentPath.Exists())
+            if (currentPath.Exists())
             {
                 this.FireEventSelected?.Invoke(currentPath);
                 dialog.Dismiss();
@@ -223,7 +223,7 @@ namespace PrilaFen.FileManager
             {
                 List<Java.IO.File> dirs = new List<Java.IO.File>();
                 List<Java.IO.File> fils = new List<Java.IO.File>();
-                Java.IO.File[] files=path.ListFiles();
+                Java.IO.File[] files=path.ListFiles() ?? new Java.IO.File[0];
                 foreach (Java.IO.File file in files)
                 {
                     // Unreadable directories are grouped with files, so they are listed only in
@@ -299,7 +299,8 @@ namespace PrilaFen.FileManager
         public void setOkButtonVisible(bool visible)
         {
             this.footer.selectDir.Visibility = visible ? ViewStates.Visible : ViewStates.Invisible;
-            this.footer.RemoveView(this.footer.selectDir);
+            if (!visible)
+                this.footer.RemoveView(this.footer.selectDir);
         }
         
 
