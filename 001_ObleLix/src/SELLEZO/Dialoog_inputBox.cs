@@ -82,7 +82,7 @@ namespace SELLEZO
             btnOk.Clicked += (s, e) =>
             {
                 int value = (int)1;
-                tcs.SetResult(value);
+                tcs.TrySetResult(value);
             };
 
             Button btnCancel = new Button
@@ -95,7 +95,7 @@ namespace SELLEZO
 
             btnCancel.Clicked += (s, e) =>
             {
-                tcs.SetResult(0);
+                tcs.TrySetResult(0);
             };
 
 
@@ -137,7 +137,7 @@ namespace SELLEZO
             };
 
             // The frame spans every column and row, so the dark layer covers the whole grid.
-            parent_.Children.Add(frame, 0, parent_.ColumnDefinitions.Count, 0, parent_.RowDefinitions.Count);
+            parent_.Children.Add(frame, 0, LastIndex(parent_.ColumnDefinitions), 0, LastIndex(parent_.RowDefinitions));
 
             return tcs.Task;
         }
@@ -210,7 +210,7 @@ namespace SELLEZO
             btnOk.Clicked += (s, e) =>
             {
                 string value = inputbox.Text;
-                tcs.SetResult(new dataPass(value, (int)1));
+                tcs.TrySetResult(new dataPass(value, (int)1));
             };
 
             Button btnCancel = new Button
@@ -223,7 +223,7 @@ namespace SELLEZO
 
             btnCancel.Clicked += (s, e) =>
             {
-                tcs.SetResult(new dataPass(string.Empty, 0));
+                tcs.TrySetResult(new dataPass(string.Empty, 0));
             };
 
 
