@@ -371,32 +371,42 @@ namespace CyreTo
 
             while (Ciclo_Escuchando)
             {
+                bool hayIRQ = false;
+                bool hayIOControl = false;
+                String sparametroIRQ = null;
+                String sparametroIOControl = null;
                 lock (locker2)
                 {
                     // Handles at most one item from each queue per pass, with a 5 ms sleep between
                     // passes, which caps the dispatch rate.
                     if (this.pilaASincrona.Count > 0)
                     {
-                        String sparametro = pilaASincrona.GetCmd();
-                       
-                        // When the device's IRQ handler is disabled, payloads go to FireFuncionIRQ
-                        // subscribers. Otherwise they go to the device's driver handler.
-                        if (SELLEZODevice.Instance.eventos.HandlerIRQAnulado == true)
-                        {
-                            fireStringReceived(ref sparametro);
-                        }
-                        else
-                        {
-                            SELLEZODevice.Instance.eventos.Funcion_RecibidaCadenaDriver(sparametro);
-                        }
-                        
+                        sparametroIRQ = pilaASincrona.GetCmd();
+                        hayIRQ = true;
                     }
                     if (this.pilaIOControlASincrona.Count > 0)
                     {
-                        String sparametro = pilaIOControlASincrona.GetCmd();
-
-                        this.fireStringIOControlReceived(ref sparametro);
+                        sparametroIOControl = pilaIOControlASincrona.GetCmd();
+                        hayIOControl = true;
                     }
+                }
+
+                if (hayIRQ)
+                {
+                    // When the device's IRQ handler is disabled, payloads go to FireFuncionIRQ
+                    // subscribers. Otherwise they go to the device's driver handler.
+                    if (SELLEZODevice.Instance.eventos.HandlerIRQAnulado == true)
+                    {
+                        fireStringReceived(ref sparametroIRQ);
+                    }
+                    else
+                    {
+                        SELLEZODevice.Instance.eventos.Funcion_RecibidaCadenaDriver(sparametroIRQ);
+                    }
+                }
+                if (hayIOControl)
+                {
+                    this.fireStringIOControlReceived(ref sparametroIOControl);
                 }
 
                 Thread.Sleep(5);
@@ -573,6 +583,7 @@ namespace CyreTo
                             // the next read. A packet split across reads is completed by the next
                             // chunk, e.g. 20 chars now plus 15 later.
                             var dividido = BufferReceived.Split('$');
+                            BufferReceived = "";
 
                             foreach (var s in dividido)
                             {
@@ -925,11 +936,17 @@ namespace CyreTo
         /// <param name="cadena_a_enviar"></param>
         internal void Escribir_puerto_Ethernet(String cadena_a_enviar)
         {
-            if (cliente_socket != null)
+            Socket socket = cliente_socket;
+            if (socket != null)
             {
-                if (cliente_socket.Connected)
+                if (socket.Connected)
                 {
-                    cliente_socket.Send(Encoding.ASCII.GetBytes(cadena_a_enviar));
+                    try
+                    {
+                        socket.Send(Encoding.ASCII.GetBytes(cadena_a_enviar));
+                    }
+                    catch (SocketException) { }
+                    catch (ObjectDisposedException) { }
                 }
             }
            
