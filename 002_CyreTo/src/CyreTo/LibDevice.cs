@@ -377,7 +377,7 @@ namespace CyreTo
                 NumDatos += 0x40;
             char[] datos = new char[24];
             char[] cabecera = new char[6];
-            string comando = Convert.ToString(((Comando >> 4) & 0xFF) | ((Comando << 4) & 0xFF), IOCTRLBUF_SIZE);
+            string comando = Convert.ToString(((Comando >> 4) & 0xFF) | ((Comando << 4) & 0xFF), IOCTRLBUF_SIZE).PadLeft(2, '0');
             // 0x2000 places 0x20 (IOCTRLBUF_SIZE2) in the middle byte. NumDatos is at most 0xFF,
             // so the hex stays at 6 digits.
             cadenaCabecera = Convert.ToString(0x10000 * (NumDatos & 0xFF) + 0x2000 + (Destino & 0xFF), IOCTRLBUF_SIZE);
@@ -612,8 +612,8 @@ namespace CyreTo
             {
 
                 cadena_rec_cpr = cadena_rec_cpr.PadLeft(IOCTRLBUF_SIZE2, '0');
-                // Here a non-zero return is treated as failure, the opposite of the other calls.
-                if (ConnectionManager.DeviceIoControl(TFT_CTRL_RD, null, 0, ref cadena_rec_cpr, bytes, out bytesret, 0) != 0)
+                // Here a zero return is treated as failure, as in the other calls.
+                if (ConnectionManager.DeviceIoControl(TFT_CTRL_RD, null, 0, ref cadena_rec_cpr, bytes, out bytesret, 0) == 0)
                 {
                     error = true;
                 }
@@ -642,7 +642,7 @@ namespace CyreTo
                         buffer = buffer.PadRight(IOCTRLBUF_SIZE2, '0');
 
                         string buffer2 = string.Empty;
-                        if (ConnectionManager.DeviceIoControl(TFT_CTRL_WR, buffer, bytes, ref buffer2, 0, out bytesret, 0) == 0)
+                        if (ConnectionManager.DeviceIoControl(TFT_CTRL_WR, buffer, bytes, ref buffer2, 0, out bytesret, 0) != 0)
                         {
                             if (direccion == 0) valor = valor & 0xFB;
                             else valor = valor & 0xFB;
