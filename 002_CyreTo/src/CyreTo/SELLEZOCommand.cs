@@ -506,11 +506,11 @@ namespace CyreTo
             }
             finally
             {
-                // cmdError is never set in this class, so this branch always runs and overwrites
-                // any error set above with 1.
-                if (!_modelcmd.cmdError)
+                // cmdError is never set in this class; this branch stores 1 only when no error
+                // was set above.
+                if (!_modelcmd.cmdError && !_modelcmd.HasError)
                 {
-                    // Because of this, Decode results always report IsOk and never HasError.
+                    // Decode results that parsed report IsOk; failures keep their error code.
                     _modelcmd.setError(1);
                 }
             }
@@ -546,7 +546,7 @@ namespace CyreTo
             }
             finally
             {
-                if (!_modelcmd.cmdError)
+                if (!_modelcmd.cmdError && !_modelcmd.HasError)
                 {
                     _modelcmd.setError(1);
                 }
@@ -604,9 +604,9 @@ namespace CyreTo
             char[] swap06 = new char[24];
             char[] swapRC = new char[6];
 
-            // The result is not padded, so a command whose swapped value is below 0x10 gives a
-            // single hex digit and shortens the packet.
-            string sComando = Convert.ToString(((Comando >> 4) & 0xFF) | ((Comando << 4) & 0xFF), 16);
+            // The result is padded, so a command whose swapped value is below 0x10 still gives
+            // two hex digits.
+            string sComando = Convert.ToString(((Comando >> 4) & 0xFF) | ((Comando << 4) & 0xFF), 16).PadLeft(2, '0');
 
             // Packs count, the constant 0x20 and the target into six hex digits, e.g. count 2,
             // target 7 gives "022007" before the swap.
