@@ -465,6 +465,7 @@ namespace CyreTo
         /// </summary>
         private void Threadfunction2Listen()
         {
+            Socket udp_receiver = null;
 
 
             IPEndPoint localEndPoint = new IPEndPoint(IPAddress.Any, PUERTO_UDP_LOCAL);
@@ -612,7 +613,7 @@ namespace CyreTo
 
             if (ALLvalue.Contains(SN))
             {
-                retval[0] = ALLvalue.Substring(ALLvalue.IndexOf(SN), 8).Replace(SN, "");
+                retval[0] = ALLvalue.Substring(ALLvalue.IndexOf(SN), Math.Min(8, ALLvalue.Length - ALLvalue.IndexOf(SN))).Replace(SN, "");
             }
             else
             {
