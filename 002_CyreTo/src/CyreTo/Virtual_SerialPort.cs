@@ -55,7 +55,7 @@ namespace CyreTo
             if ((sock != null) && (sock.Connected))
             {
                 
-                sock.Send(_buffer); // Envia
+                sock.Send(_buffer, _start, _size, SocketFlags.None); // Envia
                 // The first byte received within 5 s is taken as the reply and removed from the
                 // queue. Only 0xFF counts as success, and any other byte is consumed and gives
                 // false.
@@ -288,6 +288,7 @@ namespace CyreTo
                     else
                     {
                         sock.Close();
+                        sock = null;
                         error_result.setErrorCode((Int32)ErrorBase.ERROR_SOCKET_NOT_CONNNECTED);
                     }
                 }
