@@ -169,7 +169,7 @@ namespace ObleLix
         }
         public void Append(byte _c)
         {
-            buffer.Append(_c);
+            buffer.Append((char)_c);
         }
         public int Length{
             get {
