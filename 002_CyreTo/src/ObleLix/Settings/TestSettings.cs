@@ -259,7 +259,7 @@ namespace ObleLix.Settings
             this.DurClose = _ensayo.DurClose;
             this.DurOpen = _ensayo.DurOpen;
             this.Interval1 = _ensayo.Interval1;
-
+            this.Interval2 = _ensayo.Interval2;
             this.Rcnt1 = _ensayo.Rcnt1;
             this.Rcnt2 = _ensayo.Rcnt2;
             this.Rcnt3 = _ensayo.Rcnt3;
