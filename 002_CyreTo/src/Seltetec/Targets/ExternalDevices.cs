@@ -42,7 +42,7 @@ namespace Seltetec.Targets
         private const byte POS_DETECTED = 1;
         private const byte POS_ID_BUS = 2;
 
-        private const byte POS_3LETTERS_DEVICE = 2;
+        private const byte POS_3LETTERS_DEVICE = 3;
         private const byte SIZE_3LETTERS_DEVICE = 3;
 
         private const byte POS_SERIAL_NUMBER_DEVICE = 6;
