@@ -274,7 +274,7 @@ namespace Seltetec.Targets
                 }
                 if (longitud < 6)
                 {
-                    datos = datos.PadRight(6 - longitud, '0');
+                    datos = datos.PadLeft(6, '0');
                 }
 
                 byte[] datos_envio = new byte[9];
