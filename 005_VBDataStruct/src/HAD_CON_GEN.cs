@@ -200,6 +200,8 @@ public sealed class HAD_CON_GEN
 
     public static int Asc(string value) => Convert.ToByte(value[0]);
 
+    private static int AscRes(string value) => value == "Ω" ? 0x19 : Asc(value);
+
     /// <summary>
     /// Maps the device's codes 26 to 30 to special glyphs. Every other code is taken as the same
     /// Unicode code point.
@@ -524,19 +526,19 @@ public sealed class HAD_CON_GEN
                 var loopTo11 = (short)Math.Round(6.0d);
                 for (i = 1; i <= loopTo11; i = (short)(i + 1))
                 {
-                    Hx = Hex(Asc(Mid(aux.Rcnt1, i, 1)));
+                    Hx = Hex(AscRes(Mid(aux.Rcnt1, i, 1)));
                     Dir += CompletaCeros(ref Hx, ref Ceros) + " ";
                 }
                 var loopTo12 = (short)Math.Round(6.0d);
                 for (i = 1; i <= loopTo12; i = (short)(i + 1))
                 {
-                    Hx = Hex(Asc(Mid(aux.Rcnt2, i, 1)));
+                    Hx = Hex(AscRes(Mid(aux.Rcnt2, i, 1)));
                     Dir += CompletaCeros(ref Hx, ref Ceros) + " ";
                 }
                 var loopTo13 = (short)Math.Round(6.0d);
                 for (i = 1; i <= loopTo13; i = (short)(i + 1))
                 {
-                    Hx = Hex(Asc(Mid(aux.Rcnt3, i, 1)));
+                    Hx = Hex(AscRes(Mid(aux.Rcnt3, i, 1)));
                     Dir += CompletaCeros(ref Hx, ref Ceros) + " ";
                 }
                 var loopTo14 = (short)Math.Round(8.0d);
@@ -1479,7 +1481,7 @@ public sealed class HAD_CON_GEN
                     for (I = 1; I <= loopTo; I = (short)(I + 1))
                     {
 
-                        if (((Asc(Mid(Valor, I, 1)) < 46) | (Asc(Mid(Valor, I, 1)) > 57)))
+                        if (((Mid(Valor, I, 1)[0] < 46) | (Mid(Valor, I, 1)[0] > 57)))
                         {
                             break;
                         }
@@ -1509,13 +1511,6 @@ public sealed class HAD_CON_GEN
             if (Conversions.ToDouble(InStr(1, Valor, Conversions.ToString(Chr(0x18)))) != 0d)
             {
                 UnidadesResistencia = 2;
-            }
-
-            int n;
-            int loopTo = Valor.Length;
-            for (n = 1; n <= loopTo; n = checked(n + 1))
-            {
-                Asc(Valor.Substring(checked(n - 1), 1));
             }
 
             if (Conversions.ToDouble(InStr(1, Valor, "m")) != 0d)
