@@ -691,6 +691,7 @@ namespace VBDataStruct
                             {
                                 if (filtrarDatos)
                                 {
+                                    DatoAn[indice].IcFilt = DatoAn[indice].Ic;
                                     if (DatoAn[indice].IcFilt < 0f)
                                     {
                                         DatoAn[indice].IcFilt = 0f;
@@ -707,6 +708,7 @@ namespace VBDataStruct
                                 Ic_Min = Math.Min(Ic_Min, DatoAn[indice].IcFilt);
                                 if (filtrarDatos)
                                 {
+                                    DatoAn[indice].IoFilt = DatoAn[indice].Io;
                                     if (DatoAn[indice].IoFilt < 0f)
                                     {
                                         DatoAn[indice].IoFilt = 0f;
