@@ -83,6 +83,10 @@ namespace AndroidHost
                 case SearchBar _:
                     Focus((VisualElement)item.Target);
                     break;
+                case ViewCell vc when BoxIn(vc.View) is CheckBox box:
+                    // As on Android rows: a touch on a row with a check box touches the box.
+                    box.IsChecked = !box.IsChecked;
+                    break;
                 case Cell _:
                     return Pick(item.Number.ToString());
                 case Android.Widget.ListView _:
@@ -104,6 +108,14 @@ namespace AndroidHost
                     return "nothing happens on " + item;
             }
             return "tapped " + item;
+        }
+
+        static CheckBox BoxIn(Element e)
+        {
+            if (e == null || (e is VisualElement ve && !ve.IsVisible)) return null;
+            if (e is CheckBox cb) return cb.IsEnabled ? cb : null;
+            foreach (var c in ((IElementController)e).LogicalChildren) { var r = BoxIn(c); if (r != null) return r; }
+            return null;
         }
 
         static Android.Widget.CheckBox CheckBoxIn(Android.Views.View v)

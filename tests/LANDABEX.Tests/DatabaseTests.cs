@@ -165,6 +165,25 @@ namespace LANDABEX.Tests
         }
 
         [Fact]
+        public void Open_TickingTheRowsCheckBox()
+        {
+            StartToDatabases();
+            Create("Sub1");
+            host.WaitFor("button: Close database\n");
+            host.Do("tap Close database");
+            host.WaitFor("button: New database\n");
+
+            host.Do("tap Open database");
+            string screen = host.WaitFor("popup: Select database");
+            host.Do("tap " + Num(screen, "row: Sub1.dbx"));
+            host.WaitFor("row: Sub1.dbx | [x]");
+            host.Do("tap OK");
+
+            host.WaitFor("button: Close database\n");
+            Assert.Equal(DBFile("Sub1"), MVC.controladorDB.NombreBD);
+        }
+
+        [Fact]
         public void Close_ForgetsTheDatabaseForTheNextStart()
         {
             StartToDatabases();

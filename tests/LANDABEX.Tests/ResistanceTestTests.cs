@@ -179,6 +179,8 @@ namespace LANDABEX.Tests
             host.Do("tap play48");
 
             Assert.Contains("R1: ---", host.WaitFor("Error processing data."));
+            Thread.Sleep(500);
+            Assert.DoesNotContain("Test completed!", host.Screen());
         }
     }
 }
