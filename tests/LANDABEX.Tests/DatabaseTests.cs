@@ -71,7 +71,7 @@ namespace LANDABEX.Tests
         }
 
         /// <summary>The app connected to the instrument stand-in by its own start-up routine (the
-        /// connection page's job, issue 5), on its main menu.</summary>
+        /// connection page's job), on its main menu.</summary>
         void StartConnected()
         {
             instrument = new InstrumentServer(new InstrumentOptions());
