@@ -72,8 +72,6 @@ namespace LANDABEX.CustomControls
             if (this.Id != _element.Id && checkbox.IsChecked)
             {
                 checkbox.IsChecked = false;
-                if (BindingContext is DataFile data)
-                    data.IsChecked = false;
             }
         }
 
