@@ -103,6 +103,15 @@ namespace LANDABEX.Tests
             host.Do("tap Ok");
         }
 
+        /// <summary>Creates the database and closes it again, back on the page with New database enabled.</summary>
+        void CreateClosed(string name)
+        {
+            Create(name);
+            host.WaitFor("button: Close database\n");
+            host.Do("tap Close database");
+            host.WaitFor("button: New database\n");
+        }
+
         void Open(string name)
         {
             host.Do("tap Open database");
@@ -147,10 +156,7 @@ namespace LANDABEX.Tests
         public void Open_FromThePopupList_AndReopenedAtTheNextStart()
         {
             StartToDatabases();
-            Create("Sub1");
-            host.WaitFor("button: Close database\n");
-            host.Do("tap Close database");
-            host.WaitFor("button: New database\n");
+            CreateClosed("Sub1");
 
             Open("Sub1");
 
@@ -168,10 +174,7 @@ namespace LANDABEX.Tests
         public void Open_TickingTheRowsCheckBox()
         {
             StartToDatabases();
-            Create("Sub1");
-            host.WaitFor("button: Close database\n");
-            host.Do("tap Close database");
-            host.WaitFor("button: New database\n");
+            CreateClosed("Sub1");
 
             host.Do("tap Open database");
             string screen = host.WaitFor("popup: Select database");
@@ -203,12 +206,7 @@ namespace LANDABEX.Tests
         {
             StartToDatabases();
             foreach (var name in new[] { "Sub1", "Sub2" })
-            {
-                Create(name);
-                host.WaitFor("button: Close database\n");
-                host.Do("tap Close database");
-                host.WaitFor("button: New database\n");
-            }
+                CreateClosed(name);
 
             host.Do("tap Delete databases");
             string screen = host.WaitFor("popup: Delete databases");
