@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using System.Threading;
 using VBDataStruct;
 
 namespace Instrument
@@ -16,6 +17,8 @@ namespace Instrument
     {
         /// <summary>How many tests the TCE memory holds at power-on; test n has n + 1 data pages.</summary>
         public int StoredTests = 3;
+        /// <summary>How long an erase takes before its NFE answer goes out (0: at once).</summary>
+        public int EraseMs = 0;
     }
 
     public partial class InstrumentServer
@@ -162,7 +165,10 @@ namespace Instrument
                     if (index < 0) return Packet(ASW_NFE, 0, CODE_CMD_FAILED, CMD_SEND_FUNCTION, FUNCTION_ERASE, page);
                     storedTests.RemoveAt(index);
                     WriteTceMemory();
-                    return Packet(ASW_NFE, 1, 0, CMD_SEND_FUNCTION, FUNCTION_ERASE, page);
+                    byte[] erased = Packet(ASW_NFE, 1, 0, CMD_SEND_FUNCTION, FUNCTION_ERASE, page);
+                    if (options.EraseMs == 0) return erased;
+                    Run(() => { Thread.Sleep(options.EraseMs); SendIrq(session, erased); });
+                    return null;
             }
             return null;
         }

@@ -117,15 +117,18 @@ namespace LANDABEX.Tests
         [Fact]
         public void TceDelete_TheTestIsGoneFromTheInstrument()
         {
-            OpenTceList();
+            // The erase takes a while; the user picks another test before it is confirmed.
+            OpenTceList(new InstrumentOptions { EraseMs = 1500 });
 
             host.Do("pick Station 1");
             host.Do("tap Delete");
             host.WaitFor("Delete the selected test?");
             host.Do("answer Yes");
+            host.Do("pick Station 2");
 
             string screen = host.WaitFor("Test deleted.", 10000);
             Assert.DoesNotContain("Station 1", screen);
+            Assert.Contains("row: Station 2", screen);
             Assert.Equal(new[] { "Station 2", "Station 3" }, instrument.StoredTestStations);
         }
 

@@ -27,6 +27,10 @@ namespace LANDABEX.Controladores.Test
         /// the list.
         /// </summary>
         protected short IndexOfSelectedTest = NONE;
+        /// <summary>
+        /// The list position whose delete was sent; the device's confirmation removes this entry.
+        /// </summary>
+        protected short IndexOfDeletedTest = NONE;
 
         public ControladorManagementTestTCE()
         {
@@ -178,6 +182,7 @@ namespace LANDABEX.Controladores.Test
                 bool accepted = await Application.Current.MainPage.DisplayAlert(ObleLix.clases.StatusLANDABEX.DEVICE_NAME, translate.get(529), translate.getYes(), translate.getNo());
                 if (accepted)
                 {
+                    IndexOfDeletedTest = IndexOfSelectedTest;
                     var TCE = controladorTCE.settingValues.ListOfTEst[IndexOfSelectedTest];
                     Seltetec.Componentes.CYMEVIA700Core.Device.Targets.BPC700.SendCmdFunction(3, TCE.Sector);
                 }
@@ -218,17 +223,17 @@ namespace LANDABEX.Controladores.Test
 
                     break;
                 case 3:
-                    if (decodeData.valordelNFE == 1 && IndexOfSelectedTest > NONE) // OK
+                    if (decodeData.valordelNFE == 1 && IndexOfDeletedTest > NONE) // OK
                     {
                         // Checked again because the list may have changed since the delete was
                         // sent.
-                        if (IndexOfSelectedTest > NONE && IndexOfSelectedTest < controladorTCE.settingValues.ListOfTEst.Count)
+                        if (IndexOfDeletedTest > NONE && IndexOfDeletedTest < controladorTCE.settingValues.ListOfTEst.Count)
                         {
-                            controladorTCE.settingValues.ListOfTEst.RemoveAt(IndexOfSelectedTest);
+                            controladorTCE.settingValues.ListOfTEst.RemoveAt(IndexOfDeletedTest);
                             await ObleLix.Forms.Dialogs.ToastDlg.Show(translate.get(516));
                             // After RemoveAt the later entries shift down by one, so the old index
                             // no longer names the same test and is cleared.
-                            IndexOfSelectedTest = NONE;
+                            IndexOfSelectedTest = IndexOfDeletedTest = NONE;
                             formListofTCE?.bDelete.IsEnabled = IndexOfSelectedTest > NONE;
                             formListofTCE?.bLoad.IsEnabled = IndexOfSelectedTest > NONE;
 
