@@ -111,12 +111,4 @@ namespace DorbeZa.clases
 
 
     }
-
-
-    public interface ITimeoutListener
-    {
-
-        void setState(int _state);
-
-    }
 }
