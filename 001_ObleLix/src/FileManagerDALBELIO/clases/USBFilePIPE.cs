@@ -104,7 +104,6 @@ namespace FileManagerDALBELIO.clases
 
                             // Mensaje recibido, serán datos en cuyo caso solo se descargan 
                             // en un buffer. El envío del buffer al controlador se hace al terminar la descarga
-                            // cuando llegue el código FD
                             case (byte)CODE_USBFILEMANAGER.FILE_CONTENT:
 
                                 // Only these two work modes start a transfer; any other value
@@ -201,9 +200,11 @@ namespace FileManagerDALBELIO.clases
                 if (!_error)
                 {
                     // The pipe switches to byte mode before asking for the content, so the reply
-                    // is not parsed as text.
-                    modePIPE = MODE_WORK_AS_FILE_BUFFER;
+                    // is not parsed as text. An empty file has no bytes to wait for: the request
+                    // closes the transfer and the empty content is handed over.
+                    modePIPE = _sizeBufferFile > 0;
                     LibDevice.SELLEZO_SendIOControl(Command.USBFILEMANAGER_PUSHMESSAGE);
+                    if (!modePIPE) usbcontroller.setfileContent(bufferFile);
                 }
             }
 
@@ -339,6 +340,7 @@ namespace FileManagerDALBELIO.clases
                             {
                                 modePIPE = MODE_WORK_AS_CMD_BUFFER;
                                 LibDevice.SELLEZO_SendIOControl(Command.USBFILEMANAGER_PUSHMESSAGE);
+                                usbcontroller.setfileContent(bufferFile);
                             }
                             else if (_count % 1000 == 0)
                             {
