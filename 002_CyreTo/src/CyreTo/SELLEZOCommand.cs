@@ -859,12 +859,13 @@ namespace CyreTo
                     // a miss and polling goes on.
                     if ((IOevent.iovento.returned == true) && (IOevent.iovento.sList.Count >= num_answer))
                     {
+                        // Only the answers of the last round are returned.
+                        ResultadosDevueltos.Clear();
                         foreach (var item_sFromList in IOevent.iovento.sList)
                         {
                             cmd_response = SELLEZOCommand.Decode(Encoding.ASCII.GetBytes(item_sFromList));
                             // tryAgain reflects only the last answer in the list, so one empty
-                            // answer at the end keeps polling and the same answers may be added
-                            // again.
+                            // answer at the end keeps polling.
                             if (cmd_response != null && cmd_response.command != NULO)
                             {
                                 tryAgain = true;
@@ -877,8 +878,8 @@ namespace CyreTo
                                 Thread.Sleep(2);
                             }
 
-                            // Empty answers are added too, each carrying error -1.
-                            ResultadosDevueltos.Add(cmd_response);
+                            // Empty answers are left out.
+                            if (tryAgain) ResultadosDevueltos.Add(cmd_response);
                         }
                     }
                     else
