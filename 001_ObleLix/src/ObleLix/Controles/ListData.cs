@@ -355,16 +355,17 @@ namespace ObleLix.Controles
             };
             bsecondButton.Clicked += BsecondButton_Clicked;
             textsecondButton = "Asociate...";
-            // The button column is widened from 0.001 to 4 stars, and a sixth column is added for
-            // bsecondButton.
+            // The button column is widened from 0.001 to 4 stars, and a sixth and a seventh column
+            // are added for secondDetail and bsecondButton.
             grid.ColumnDefinitions[4].Width = new GridLength(4, GridUnitType.Star);
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(4, GridUnitType.Star) });
-            // After the base constructors the grid holds four children, so positionStart is 5.
-            // secondDetail then shares column 4 with bselect, and bsecondButton goes in the new
-            // column 5. Adding children in the base rows shifts both.
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(4, GridUnitType.Star) });
+            // After the base constructors the grid holds four children, so positionStart is 5:
+            // secondDetail goes in column 5, after bselect, and bsecondButton in column 6. Adding
+            // children in the base rows shifts both.
             int positionStart = (grid.Children.Count) + 1;
-            grid.Children.Add(secondDetail, (positionStart - 1), 0);
-            grid.Children.Add(bsecondButton, positionStart, 0);
+            grid.Children.Add(secondDetail, positionStart, 0);
+            grid.Children.Add(bsecondButton, positionStart + 1, 0);
         }
 
         private void BsecondButton_Clicked(object sender, System.EventArgs e)
@@ -374,7 +375,7 @@ namespace ObleLix.Controles
 
         /// <summary>
         /// Only model 7 is handled here and base is not called, so any other model leaves the
-        /// widths from the constructor untouched. Column 5 exists only in this class.
+        /// widths from the constructor untouched. Columns 5 and 6 exist only in this class.
         /// </summary>
         public override void UpdateModelView(IListNodeCustom viewIten)
         {
