@@ -1,5 +1,5 @@
 // Stand-in for the breaker analyzer instrument: console entry point.
-// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100] [--stored-tests 3]
+// Usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100] [--stored-tests 3] [--erase-ms 0]
 using System;
 using System.Globalization;
 using System.Threading;
@@ -16,6 +16,7 @@ namespace Instrument
                 switch (args[i])
                 {
                     case "--stored-tests": options.StoredTests = int.Parse(args[++i]); break;
+                    case "--erase-ms": options.EraseMs = int.Parse(args[++i]); break;
                     case "--serial": options.SerialNumber = args[++i]; break;
                     case "--model": options.Model = (byte)(args[++i].StartsWith("6") ? 6 : 7); break;
                     case "--firmware": options.FirmwareVersion = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
@@ -26,7 +27,7 @@ namespace Instrument
                     case "--current": options.TestCurrent = float.Parse(args[++i], CultureInfo.InvariantCulture); break;
                     case "--starting-ms": options.StartingMs = int.Parse(args[++i]); break;
                     default:
-                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100] [--stored-tests 3]");
+                        Console.Error.WriteLine("usage: Instrument [--serial 123456] [--model 700|600] [--firmware 1.25] [--locked] [--usb folder] [--quiet] [--resistance 85,92,88] [--current 100] [--starting-ms 100] [--stored-tests 3] [--erase-ms 0]");
                         return 2;
                 }
             }
